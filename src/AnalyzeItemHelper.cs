@@ -1,4 +1,3 @@
-using SmallHedge.SoundManager;
 using System;
 using System.Collections;
 using System.Linq;

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
-using TalesFromTheSundowners.HOScene;
 
 public class DebugGameLoader : MonoBehaviour {
 	public GameObject selector_buttons;

@@ -1,4 +1,3 @@
-using SmallHedge.SoundManager;
 using System;
 using System.Collections.Generic;
 using MIVEFEN.F260.i18n;

@@ -4,14 +4,14 @@ public abstract class IAPController
 {
 	private static IAPController _instance;
 	/// <summary>
-	/// Lazily creates a single UnityIAPController; subclasses wrap or replace it when constructed
-	/// directly.
+	/// Lazily creates a single UnityIAPController behind a ParentalGateWrapper, so a pack is bought
+	/// only after the parental gate.
 	/// </summary>
 	public static IAPController Get()
 	{
 		if(_instance == null)
 		{
-			_instance = new UnityIAPController();
+			_instance = new ParentalGateWrapper(new UnityIAPController());
 		}
 		return _instance;
 	}

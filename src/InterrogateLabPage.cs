@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using MIVEFEN.F260.Dialog;
-using UI;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -29,7 +28,7 @@ public sealed class InterrogateLabPage : MonoBehaviour, IRefreshable
 	static string culprit;
 	public static int indicateCost;
 
-	public static void SetCulprit(string characterId, int cost)
+	public static void SetCulprit(string characterId, int cost = 0)
 	{
 		culprit = characterId;
 		indicateCost = cost;

@@ -30,6 +30,11 @@ public partial class LabMenu : MonoBehaviour, ITargetReceiver
     {
     }
 
+    private void LoadMapScene()
+    {
+        PersistentAnchor.StartCoroutineOnAnchor(LoadingHelper.Load("MainUI", null));
+    }
+
     public void ShowPage(ELabPage page)
     {
         // Unity's null check covers calls that arrive through delayed callbacks after destruction.

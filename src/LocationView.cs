@@ -193,7 +193,7 @@ public class LocationView : MonoBehaviour, IRefreshable {
 
                     // Scenario items are only asked for when the current action is to play this
                     // very room; otherwise none.
-                    bool clearAll = ca.type != SCActionType.PLAY || ca.param1 != id;
+                    bool clearAll = ca.type != SCAction.Type.HiddenObjects || ca.param1 != id;
 
                     // GetNext's id is a comma-separated list of item ids.
                     var ids = clearAll ? new string[0] : ciid.Split(',');

@@ -173,7 +173,7 @@ public class PopupController : MonoBehaviour
         _instance.newEvidencePopup.SetImage(image);
         _instance.newEvidencePopup.Show(callback);
     }
-    public static void ShowMinigameTryAgainPopup(System.Action callback)
+    public static void ShowMinigameTryAgainPopup(System.Action callback = null)
     {
         PersistentAnchor.StartCoroutineOnAnchor(ShowMinigameTryAgainPopupC(callback));
     }
@@ -337,7 +337,7 @@ public class PopupController : MonoBehaviour
     }
     
 
-    public static void ShowNotEnoughEnergyPopup(System.Action callback)
+    public static void ShowNotEnoughEnergyPopup(System.Action callback = null)
     {
         PersistentAnchor.StartCoroutineOnAnchor(ShowNotEnoughEnergyPopupC(callback));
     }

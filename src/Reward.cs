@@ -27,7 +27,7 @@ public struct Reward : System.IEquatable<Reward>
     // Not used for Avatars
     public readonly int amount;
 
-    public Reward(Type type, int amount)
+    public Reward(Type type, int amount = 1)
     {
         this.type = type;
         this.amount = amount;

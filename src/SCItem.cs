@@ -21,6 +21,8 @@ public struct SCItem:System.IEquatable<SCItem> {
 		_investigateTime = investigateTime;
 	}
 
+	public SCItem(string id, string name) : this(id, name, string.Empty, false, 0, 0) {}
+
 	public string id { get { return _id; } }
 	public string name { get { return _name; } }
 	public string dialogId { get { return _investigate_dialog; } }

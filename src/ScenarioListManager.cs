@@ -55,7 +55,7 @@ public static class ScenarioListManager {
 
 	public static void Reload()
 	{
-		scenarioList = new Dictionary<string, List<string> >();
+		ScenarioListManager.scenarioList = new Dictionary<string, List<string> >();
 		scenarioToBuildingMap = new Dictionary<string, ETopLocation>();
 		scenarioOrder = new List<string>();
 		var list = new Dictionary<string, string>();

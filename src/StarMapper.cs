@@ -7,7 +7,7 @@ public static class StarMapper {
 	/// without gaps, since lookups index by loop counter and the highest key is the max star count.
 	/// </summary>
 	private static readonly Dictionary<ETopLocation, Dictionary<int,int>> starToPointsMap = new Dictionary<ETopLocation, Dictionary<int, int>>{
-		{ ETopLocation.CENTRUM, new Dictionary<int, int>{
+		{ ETopLocation.House, new Dictionary<int, int>{
 			{ 0, 000000 },
 			{ 1, 200000 },
 			{ 2, 410000 },
@@ -25,7 +25,7 @@ public static class StarMapper {
 			{ 14, 5530000 },
 			{ 15, 6150000 },
 		} },
-		{ ETopLocation.NORTH, new Dictionary<int, int> {
+		{ ETopLocation.School, new Dictionary<int, int> {
 			{ 0, 0 },
 			{ 1, 400000 },
 			{ 2, 820000 },
@@ -41,7 +41,7 @@ public static class StarMapper {
 			{ 12, 8640000 },
 			{ 13, 9840000 },
 		} },
-		{ ETopLocation.SOUTH, new Dictionary<int, int> {
+		{ ETopLocation.Park, new Dictionary<int, int> {
 			{ 0, 000000 },
 			{ 1, 600000 },
 			{ 2, 1230000 },
@@ -68,7 +68,7 @@ public static class StarMapper {
 			if(points < starToPoints[i]) { // current star found
 				int upperBound = starToPoints[i];
 				int lowerBound = starToPoints[i-1];
-				// Fractional stars, e.g. CENTRUM with 300000 points: between 200000 and 410000, so
+				// Fractional stars, e.g. House with 300000 points: between 200000 and 410000, so
 				// 1 + 100000/210000 ≈ 1.48.
 				return ((float)(i-1) + ((float)(points-lowerBound))/((float)(upperBound-lowerBound)));
 			}
@@ -84,7 +84,7 @@ public static class StarMapper {
 		Dictionary<int, int> starToPoints = starToPointsMap[topLocation];
 		for(int i=1; i<starToPoints.Count; i++) {
 			if(points < starToPoints[i]) {
-				// E.g. NORTH with 500000 points: 820000 - 500000 = 320000.
+				// E.g. School with 500000 points: 820000 - 500000 = 320000.
 				return starToPoints[i]-points;
 			}
 		}

@@ -1,12 +1,7 @@
 using System;
-using MIVEFEN.F260.Analytics;
-using MIVEFEN.F260.Stores;
 using MIVEFEN.F260.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using Syvorio.Popups;
-using Syvorio.Stats;
-using Syvorio.Stores;
 
 public class TakeABreakPopup : MonoBehaviour {
     private const float BREAKTIME_EVERY = 1800f;
