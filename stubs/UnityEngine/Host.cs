@@ -111,7 +111,7 @@ namespace UnityEngine
             catch (Exception e) { Report(e); }
         }
 
-        internal static void Report(Exception e)
+        public static void Report(Exception e)
         {
             if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
             Exceptions.Add(e);
