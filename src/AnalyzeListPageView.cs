@@ -58,7 +58,7 @@ public class AnalyzeListPageView : MonoBehaviour, IRefreshable
         Debug.Log("refreshing view");
         itemsView.Refresh();
         analyzedItem = AnalyzeItemHelper.GetAnalyzedItem();
-        if (analyzedItem != null)
+        if (analyzedItem != default(SCItem))
         {
             analyzeBox.SetActive(true);
             analyzeBoxSkipPrice.text = Shop.GetPrice("skip_analysis", analyzedItem.investigateTime).ToString();

@@ -3,7 +3,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace Player
+namespace GamePlayer
 {
     public static class Kit
     {

@@ -6,7 +6,7 @@ using System.IO;
 using System.Threading;
 using UnityEngine;
 
-namespace Player
+namespace GamePlayer
 {
     public static class Program
     {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-namespace Player
+namespace GamePlayer
 {
     public static partial class Scenes
     {

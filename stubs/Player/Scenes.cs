@@ -4,7 +4,7 @@
 using System.Linq;
 using UnityEngine;
 
-namespace Player
+namespace GamePlayer
 {
     public static partial class Scenes
     {
