@@ -82,7 +82,6 @@ namespace GamePlayer
             pc.breakHOPopup = Act("BreakHO");
 
             var family = pc.familyFriendlyPopup = Popup<FamilyFriendlyPopup>("FamilyFriendly");
-            Kit.Label("Moral", family);
             Kit.Press("Site", family, family.FamilyFriendly);
             Kit.Press("Close", family, family.Close);
 
@@ -101,7 +100,7 @@ namespace GamePlayer
             }).ToArray();
             Kit.Press("Close", ach, ach.Close);
 
-            var settings = Popup<SettingsControls>("Settings");
+            var settings = Popup<SettingsPopup>("Settings");
             pc.settingsPopup = settings.gameObject;
             Kit.Make<LocalizedText>("Title", settings).key = "app_name";
             var flags = settings.gameObject.AddComponent<LocalizedObject>();
@@ -250,19 +249,5 @@ namespace GamePlayer
                 return string.Concat(id.Split('_').Select(w => char.ToUpper(w[0]) + w.Substring(1)));
             }
         }
-    }
-
-    /// <summary>Stands in for the settings popup's script, missing from src: language, music, sound, name and e-mail, privacy policy.</summary>
-    public class SettingsControls : MonoBehaviour, IHardwareBackable
-    {
-        public void Language(string code) { Settings.language = code; }
-        public void Music(bool on) { Settings.musicOn = on; }
-        public void Sound(bool on) { Settings.sfxOn = on; }
-        public void ChangeName() { PopupController.ShowStartSetupPopup(); }
-        public void PrivacyPolicy() { Global.ShowPrivacyPolicy(); }
-        public void Close() { gameObject.SetActive(false); }
-        public void HardwareBackAction() { Close(); }
-        void OnEnable() { HardwareBackHandler.Register(this); }
-        void OnDisable() { HardwareBackHandler.Deregister(this); }
     }
 }

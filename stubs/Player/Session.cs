@@ -32,6 +32,7 @@ namespace GamePlayer
             Host.Reset();
             Scenes.Register();
             SceneManager.LoadScene(firstScene);
+            Host.Frame(0f);
         }
 
         /// <summary>Runs frames for the given number of seconds.</summary>
@@ -75,9 +76,13 @@ namespace GamePlayer
                     default: output.WriteLine("unknown command: " + words[0]); break;
                 }
             }
-            catch (Exception e) when (e is IndexOutOfRangeException || e is ArgumentException || e is InvalidOperationException || e is FormatException)
+            catch (Exception e) when (e is IndexOutOfRangeException || e is ArgumentException || e is FormatException)
             {
                 output.WriteLine("cannot " + line.Trim() + ": " + e.Message);
+            }
+            catch (Exception e)
+            {
+                Host.Report(e);
             }
             Run(FrameTime);
             return !Host.QuitRequested;
@@ -136,11 +141,16 @@ namespace GamePlayer
             return roots;
         }
 
+        /// <summary>A name may end in #k: the k-th of the siblings so named (copies share a name).</summary>
         static IEnumerable<Transform> Walk(Transform t, string[] names, int index)
         {
-            if (index >= names.Length || t.name != names[index] || !t.gameObject.activeInHierarchy) yield break;
+            if (index >= names.Length || t.name != names[index].Split('#')[0] || !t.gameObject.activeInHierarchy) yield break;
             if (index == names.Length - 1) yield return t;
-            foreach (Transform c in t)
+            if (index + 1 >= names.Length) yield break;
+            var next = names[index + 1].Split('#');
+            var children = t.Cast<Transform>().Where(c => c.name == next[0] && c.gameObject.activeInHierarchy);
+            if (next.Length > 1) children = children.Skip(int.Parse(next[1]) - 1).Take(1);
+            foreach (var c in children.ToList())
                 foreach (var x in Walk(c, names, index + 1)) yield return x;
         }
 

@@ -77,8 +77,11 @@ namespace UnityEngine.SceneManagement
             return new Scene(loaded.FirstOrDefault(s => s.name == name));
         }
 
+        /// <summary>As in Unity, the scene loads at the end of this frame, not at once.</summary>
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
+
+        static void LoadNow(string sceneName, LoadSceneMode mode)
         {
             Action build;
             if (!builders.TryGetValue(sceneName, out build))
@@ -101,7 +104,7 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
-            pending.Add(Tuple.Create(op, (Action)(() => LoadScene(sceneName, mode))));
+            pending.Add(Tuple.Create(op, (Action)(() => LoadNow(sceneName, mode))));
             return op;
         }
 
