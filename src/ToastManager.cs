@@ -30,9 +30,7 @@ public sealed class ToastManager: MonoBehaviour
         if (raisedToasts == null) { raisedToasts = new List<Toast>(); }
         var toast = new Toast(id);
         // refresh the toast time
-        if (raisedToasts.Contains(toast)) {
-            raisedToasts.Remove(toast);
-        }
+        raisedToasts.RemoveAll(t => t.id == toast.id);
 
         raisedToasts.Add(toast);
 

@@ -32,10 +32,10 @@ namespace GamePlayer
         }
 
         /// <summary>A loading view with its fill bar and percent text.</summary>
-        static LoadingView LoadingBar(string name)
+        static LoadingView LoadingBar(string name, Transform parent = null)
         {
-            var view = Kit.Make<LoadingView>(name);
-            view.progressImage = Kit.Picture("Progress", view);
+            var view = Kit.Make<LoadingView>(name, parent);
+            view.progressImage = Kit.Picture("Fill", view);
             view.progressText = Kit.Label("Percent", view);
             return view;
         }

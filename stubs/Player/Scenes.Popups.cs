@@ -92,7 +92,7 @@ namespace GamePlayer
                 return new AchievementsPopupView.AchievViewMapping
                 {
                     type = t,
-                    progress = Bar("Progress", row),
+                    progress = LoadingBar("Progress", row),
                     claimButton = Kit.Press("Claim", row, () => ach.Claim((int)t)).gameObject,
                     allDoneButton = Kit.Obj("AllDone", row, false),
                     descr = Kit.Label("Descr", row)
@@ -121,7 +121,7 @@ namespace GamePlayer
             tablet.school = new Sprite { name = "school" };
             tablet.park = new Sprite { name = "park" };
             tablet.scenarioName = Kit.Label("CaseName", tablet);
-            tablet.progressBar = Bar("Progress", tablet.transform);
+            tablet.progressBar = LoadingBar("Progress", tablet.transform);
             tablet.scenarioProgressBG = Kit.Picture("ProgressBackground", tablet);
             tablet.locationName = Kit.Label("Building", tablet);
             tablet.locationImage = Kit.Picture("BuildingImage", tablet);
@@ -234,14 +234,6 @@ namespace GamePlayer
                 t.buttonLocked = Kit.Obj("Locked", t, false);
                 t.selectedMark = Kit.Obj("Worn", t, false);
                 return t;
-            }
-
-            LoadingView Bar(string name, Transform parent)
-            {
-                var view = Kit.Make<LoadingView>(name, parent);
-                view.progressImage = Kit.Picture("Fill", view);
-                view.progressText = Kit.Label("Percent", view);
-                return view;
             }
 
             string Camel(string id)

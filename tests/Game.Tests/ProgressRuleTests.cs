@@ -143,7 +143,7 @@ namespace Game.Tests
             });
         }
 
-        [Fact(Skip = "src/ExpMapper.cs:60 level 49 needs 124700000 exp, less per level than level 48; see report")]
+        [Fact]
         public void NoLevelNeedsLessExpThanTheLevelBefore()
         {
             Isolated.Run(() =>

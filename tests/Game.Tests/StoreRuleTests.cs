@@ -11,12 +11,12 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Reads the gate's printed question and the store's log, for the purchase tests.</summary>
-    sealed class Console2 : IDisposable
+    sealed class GateConsole : IDisposable
     {
         readonly TextWriter oldOut = Console.Out;
         public readonly StringWriter Out = new StringWriter(), Log = new StringWriter();
 
-        public Console2() { Console.SetOut(Out); Console.SetError(Log); }
+        public GateConsole() { Console.SetOut(Out); Console.SetError(Log); }
 
         public string RightAnswer()
         {
@@ -82,6 +82,16 @@ namespace Game.Tests
                 Assert.Equal(500, Player.money);
                 Assert.Equal(0, Player.inventory.Get("full_combo"));
                 Assert.Throws<ArgumentException>(() => Shop.TryBuying("coins_1"));
+
+                // Skipping an analysis costs 5 coins per second of wait and goes to no inventory.
+                ScenarioController.Load("sc_03_LO");
+                var photo = SCItemBuilder.BuildFor("torn_photo", 0, 10);
+                ScenarioItemsManager.Add("sc_03_LO", photo);
+                AnalyzeItemHelper.Analyze(photo);
+                Assert.InRange(AnalyzeItemHelper.GetAnalyzeTimeLeft(), 9f, 10f);
+                AnalyzeItemHelper.BuySkipWaitTime();
+                Assert.Equal(500 - 5 * 10, Player.money);
+                Assert.Equal(0f, AnalyzeItemHelper.GetAnalyzeTimeLeft());
             });
         }
 
@@ -92,7 +102,7 @@ namespace Game.Tests
         {
             Isolated.Run(() =>
             {
-                using (var console = new Console2())
+                using (var console = new GateConsole())
                 {
                     IAPController.Get().Init(Shop.allIAPs, Shop.instance);
                     var answers = new List<bool>();
@@ -123,7 +133,7 @@ namespace Game.Tests
         {
             Isolated.Run(() =>
             {
-                using (var console = new Console2())
+                using (var console = new GateConsole())
                 {
                     IAPController.Get().Init(Shop.allIAPs, Shop.instance);
                     var answers = new List<bool>();
@@ -170,7 +180,7 @@ namespace Game.Tests
             });
         }
 
-        [Fact(Skip = "src/ToastManager.cs:33 raising an id again adds a second toast; see report")]
+        [Fact]
         public void RaisingAToastAgainRefreshesItInsteadOfAddingAnother()
         {
             Isolated.Run(() =>
