@@ -44,11 +44,12 @@ namespace GamePlayer
             return Make<Image>(name, parent, active);
         }
 
-        /// <summary>A button whose click runs the given action, as one bound in a scene would.</summary>
+        /// <summary>A button with its click sound, whose click runs the given action, as one bound in a scene would.</summary>
         public static Button Press(string name, Component parent, Action onClick = null)
         {
             var b = Make<Button>(name, parent);
             b.gameObject.AddComponent<Image>();
+            b.onClick.AddListener(b.gameObject.AddComponent<ButtonSound>().Click);
             if (onClick != null) b.onClick.AddListener(() => onClick());
             return b;
         }

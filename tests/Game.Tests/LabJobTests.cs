@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,51 +8,295 @@ using Xunit;
 
 namespace Game.Tests
 {
+    /// <summary>Jobs 6-13 and 24: the lab, its pages and the case's steps (case 1, sc_01_TM).</summary>
     public class LabJobTests
     {
-        static void W(string f) { var sh = Play.Screen.ToString(); System.IO.File.WriteAllText("/tmp/ljt/" + f, sh + "\n=====\n" + Play.Shown() + "\nEXC\n" + string.Join("\n", Host.Exceptions) + "\nSTEP " + ScenarioController.GetCurrentAction() + " " + ScenarioController.GetCurrentScenarioId() + " money " + Player.money + " stars " + Player.stars); }
-        const string Prefs = "/tmp/ljt/prefs.txt";
-        [Fact]
-        public void Explore()
+        const string P = "PopupScene/PopupController/", Lab = "LabUI/LabMenu/", D = "Dialog/DialogView";
+        const string Suspect = Lab + "SuspectsPage/Suspects/Suspect(Clone)#", Cell = Lab + "AnalyzeListPage/ItemsView/Slot0/AnalyzeItem(Clone)";
+
+        /// <summary>Boots with case 1 at the given step (-1: as saved), prefs in memory or in a file.</summary>
+        static void Start(int step, string prefs = null)
         {
-            System.IO.File.Delete(Prefs);
+            Play.Boot("_GameLoaderScene");
+            PlayerPrefs.FilePath = prefs;
+            Settings.playerName = "Tester";
+            if (step >= 0) PlayerPrefs.SetInt("scenario.sc_01_TM.progress", step);
+        }
+
+        static void ToLab()
+        {
+            Play.Wait(2);
+            Play.Do("call MainUI/Map/House/sc_01_TM ShowLocations");
+            Play.Wait(3);
+        }
+
+        static bool On(string path) { try { Play.Find<Transform>(path); return true; } catch (ArgumentException) { return false; } }
+        static string Text(string path) { return Play.Find<Text>(path).text; }
+
+        /// <summary>The suspects the case's add_character steps add, for starts past them.</summary>
+        static void Suspects()
+        {
+            foreach (var c in new[] { "krzys|Krzyś|sc01_krzys|1|0|0|0|krzys", "burek|Burek|sc01_burek|0|0|0|0|burek" })
+                SCCharacterList.AddIfNotPresent("sc_01_TM", SCCharacter.Deserialize(c));
+        }
+
+        [Fact]
+        public void EachStepOpensItsPageWithAToastAndTheMapAsksBeforeLeaving()
+        {
             Isolated.Run(() =>
             {
-                Play.Boot("_GameLoaderScene");
-                PlayerPrefs.FilePath = Prefs;
-                var log = new System.IO.StreamWriter("/tmp/ljt/log1.txt"); log.AutoFlush = true; Console.SetError(log);
-                Settings.playerName = "Tester";
-                PlayerPrefs.SetInt("scenario.sc_01_TM.progress", 8);
-                ScenarioItemsManager.Add("sc_01_TM", SCItemBuilder.BuildFor("blanket_thread", 2, 10));
-                Player.AddStars(2);
-                Play.Wait(2);
-                Play.Do("call MainUI/Map/House/sc_01_TM ShowLocations");
-                Play.Wait(3);
-                W("a.txt");
-                Play.Do("call LabUI/LabMenu/AnalyzeListPage/ItemsView/Slot0/AnalyzeItem(Clone) OnClick");
+                Start(0);
+                ToLab();
+                Play.Do("call LabUI/BottomBar ShowLabPage 3", "call " + D + " Skip");
                 Play.Wait(1);
-                W("b.txt");
+                // The intro dialog over, the room step sends the player back to the locations, marked.
+                Assert.True(On(Lab + "LocationListPage") && !On(Lab + "SuspectsPage"));
+                Assert.True(Play.Find<LocationView>(Lab + "LocationListPage/Location0").toastListener.indicator.activeSelf);
+                Assert.True(On("LabUI/BottomBar/Locations/Toast"));
+                Play.Do("call LabUI/BottomBar ShowMap");
+                Play.Wait(1);
+                Assert.True(On(P + "MapQuestion") && SceneManager.GetSceneByName("LabUI").isLoaded);
+                Play.Do("call " + P + "MapQuestion ClickHandler");
+                Play.Wait(2);
+                Assert.True(SceneManager.GetSceneByName("MainUI").isLoaded && !SceneManager.GetSceneByName("LabUI").isLoaded);
+                Assert.Empty(Host.Exceptions);
+            });
+        }
+
+        [Fact]
+        public void ARoomSpendsEnergyScoresCombosAndAddsPointsXpCoinsAndStars()
+        {
+            Isolated.Run(() =>
+            {
+                Start(1);
+                ToLab();
+                int energy = Player.energy;
+                Play.Do("call " + Lab + "LocationListPage/Location0 ButtonClick", "call " + Lab + "LocationListPage/Location0 ButtonClick");
+                Play.Wait(0.2f);
+                Assert.Equal(energy - LocationList.locations["pokoj_krzysia"].energyRequired, Player.energy);
+                Play.Do("call " + P + "HOPlay ClickHandler");
+                Play.Wait(0.2f);
+                const string R = "pokoj_krzysia/HOGameView";
+                Play.Do("call " + R + "/Hint ClickHandler", "call " + R + " BackgroundClick");
+                Assert.Equal("x" + (HintMapper.map(0) - 1), Text(R + "/Hint/Amount"));
+                Assert.True(On(R + "/Background/Error"));
+                int n = ETopLocation.House.GetObjectsToFind(), basePoints = Play.Find<HOItemView>(R + "/Background/Items/Lamp").basePoints;
+                for (int i = 0; i < n; i++)
+                    Play.Do("call " + R + "/Background/Items/" + Play.Find<Transform>(R + "/Background/Items").Cast<Transform>()
+                        .First(t => t.gameObject.activeSelf && t.GetComponent<Image>().raycastTarget).name + " ClickHandler");
+                // One find a frame keeps the combo rising (x2, x3, ...) and under a second there is no time penalty.
+                int points = Enumerable.Range(2, n).Sum(k => k * basePoints), coins = HOCoinsMapper.map(points);
+                Assert.Equal(new[] { "0:00", points.ToString(), coins.ToString() },
+                    new[] { "Time", "Points", "Coins" }.Select(t => Text(R + "/Results/Page1/" + t)));
+                int stars = Mathf.FloorToInt(StarMapper.map(points, ETopLocation.House)), levelUp = int.Parse(Text(P + "LevelUp/Money"));
+                Play.Do("call " + R + "/Results OnClick", "call " + R + "/Results OnClick");
+                Assert.Equal(stars + "/" + StarMapper.getMaxStarsFor(ETopLocation.House), Text(R + "/Results/Page2/Stars"));
+                Play.Do("call " + R + "/Results OnClick");
+                Play.Wait(1);
+                Assert.Equal(points, LocationList.locations["pokoj_krzysia"].points);
+                Assert.Equal(points, Player.exp);
+                Assert.Equal(stars, Player.stars);
+                Assert.Equal(coins + levelUp, Player.money);
+                // The case moves on: its item is added and the lab opens on the analysis of it.
+                Assert.Equal("teddy_button", Play.Find<Image>(Cell + "/Image").sprite.name);
+                Assert.True(On(Cell + "/Active"));
+                Assert.Empty(Host.Exceptions);
+            });
+        }
+
+        const string Prefs8 = "/tmp/LabJobTests.analysis.prefs";
+
+        [Fact]
+        public void AnAnalysisCostsStarsOutlivesARestartIsSkippedForCoinsAndMovesTheCaseOn()
+        {
+            File.Delete(Prefs8);
+            Isolated.Run(() =>
+            {
+                Start(7, Prefs8);
+                ScenarioItemsManager.Add("sc_01_TM", SCItemBuilder.BuildFor("blanket_thread", 2, 10)); // a cost: the data's are 0
+                Player.AddStars(2);
+                ToLab();
+                Play.Do("call LabUI/BottomBar ShowLabPage 2", "call " + Cell + " OnClick");
+                Play.Wait(1);
+                Assert.Equal(0, Player.stars);
+                Assert.True(On(P + "AnalysisStarted"));
             });
             Isolated.Run(() =>
             {
-                Play.Boot("_GameLoaderScene");
-                PlayerPrefs.FilePath = Prefs;
-                Player.AddMoney(50);
-                Play.Wait(2);
-                Play.Do("call MainUI/Map/House/sc_01_TM ShowLocations");
-                Play.Wait(3);
-                W("c.txt");
-                Play.Do("call LabUI/LabMenu/AnalyzeListPage SkipWaitTime");
+                Start(-1, Prefs8);
+                int price = Shop.GetPrice("skip_analysis", 10);
+                Player.AddMoney(price);
+                ToLab();
+                Play.Do("call LabUI/BottomBar ShowLabPage 2");
+                Assert.Equal("blanket_thread", AnalyzeItemHelper.GetAnalyzedItem().id);
+                Assert.Equal(price.ToString(), Text(Lab + "AnalyzeListPage/AnalyzeBox/Skip/Price"));
+                Play.Do("call " + Lab + "AnalyzeListPage SkipWaitTime");
                 Play.Wait(1);
-                W("d.txt");
-                Play.Do("call PopupScene/PopupController/AnalysisReady TakeAction");
+                Assert.Equal(0, Player.money);
+                Assert.True(On(P + "AnalysisReady"));
+                Play.Do("call " + P + "AnalysisReady TakeAction", "call " + Lab + "AnalyzeListPage ShowAnalysisResults");
+                Play.Wait(1);
+                Assert.Equal(SCAction.Type.Interrogate, ScenarioController.GetCurrentAction().type);
+                Play.Do("call LabUI/BottomBar ShowLabPage 2", "call " + Cell + " OnClick");
+                Play.Wait(1);
+                Assert.Equal("A thread from the old attic blanket.", Text(D + "/Line"));
+                Assert.Empty(Host.Exceptions);
+            });
+            File.Delete(Prefs8);
+        }
+
+        [Fact]
+        public void FoundItemsPageBothWaysAndTheShownOneIsAnalysed()
+        {
+            Isolated.Run(() =>
+            {
+                Start(7);
+                ScenarioItemsManager.Add("sc_01_TM", SCItemBuilder.BuildFor("teddy_button", 0, 0).Examine());
+                ToLab();
+                Play.Do("call LabUI/BottomBar ShowLabPage 1");
+                const string E = Lab + "EvidencePage";
+                Func<string> shown = () => Play.Find<Image>(E + "/ItemBox/Item").sprite.name;
+                Assert.Equal("blanket_thread", shown());
+                Play.Do("call " + E + " NextItem");
+                Assert.Equal("teddy_button", shown());
+                Play.Do("call " + E + " PrevItem");
+                Assert.Equal("blanket_thread", shown());
+                Play.Do("call " + E + " AnalyzeClick");
+                Play.Wait(1);
+                Assert.Equal("blanket_thread", AnalyzeItemHelper.GetAnalyzedItem().id);
+                Assert.True(On(P + "AnalysisStarted"));
+                Assert.Empty(Host.Exceptions);
+            });
+        }
+
+        [Fact]
+        public void QuestioningCostsStarsOncePlaysTheDialogAndMovesTheCaseOn()
+        {
+            Isolated.Run(() =>
+            {
+                Start(9);
+                Suspects();
+                Player.AddStars(2);
+                ToLab();
+                InterrogateLabPage.SetCharacter(SCCharacterList.GetCharacter("sc_01_TM", "burek").SetCost(2)); // the data's cost is 0
+                Play.Do("call LabUI/BottomBar ShowLabPage 3", "call " + Suspect + "1 OnClick");
+                Play.Wait(1);
+                Assert.Equal(0, Player.stars);
+                Assert.Equal("Burek, did you take the teddy?", Text(D + "/Line"));
+                Play.Do("call " + D + " Skip");
+                Play.Wait(1);
+                var next = ScenarioController.GetCurrentAction();
+                Assert.Equal(SCAction.Type.Interrogate, next.type);
+                Assert.Equal("krzys", next.param1);
+                Assert.True(On(Lab + "SuspectsPage"));
+                Play.Do("call " + Suspect + "1 InterrogateAgainClick");
+                Play.Wait(1);
+                Assert.Equal("Burek, did you take the teddy?", Text(D + "/Line"));
+                Assert.Equal(0, Player.stars);
+                Assert.Empty(Host.Exceptions);
+            });
+        }
+
+        [Fact]
+        public void AccusingSpendsEnergyMarksTheInnocentAndTheCulpritMovesTheCaseOn()
+        {
+            Isolated.Run(() =>
+            {
+                Start(11);
+                Suspects();
+                ToLab();
+                int energy = Player.energy, cost = InterrogateLabPage.indicateCost;
+                Play.Do("call LabUI/BottomBar ShowLabPage 3", "call " + Suspect + "1 OnClick"); // Burek
+                Play.Wait(1);
+                Assert.Equal(energy - cost, Player.energy);
+                Assert.True(SCCharacterList.GetCharacter("sc_01_TM", "burek").wronglyAccused);
+                Assert.True(On(Suspect + "1/NotCulprit") && !On(Suspect + "2/NotCulprit"));
+                Play.Do("call " + Suspect + "2 OnClick"); // Krzyś, the culprit
+                Play.Wait(1);
+                Assert.Equal(energy - 2 * cost, Player.energy);
+                Assert.Equal("Krzyś, the button and the thread lead to your blanket fort.", Text(D + "/Line"));
+                Assert.Empty(Host.Exceptions);
+            });
+        }
+
+        [Fact]
+        public void ADialogShowsItsLinesSidesEmotesAndItemsAndGoesBackNextAndSkips()
+        {
+            Isolated.Run(() =>
+            {
+                Start(12); // the ending dialog, sc01_end
+                ToLab();
+                Assert.Equal(new[] { "teddy_button", "blanket_thread" }, new[] { 0, 1 }.Select(i => Play.Find<Image>(D + "/Evidence" + i + "/Item").sprite.name));
+                Assert.False(Play.Find<Image>(D + "/Evidence2").enabled);
+                Assert.Equal("Krzyś, the button and the thread lead to your blanket fort.", Text(D + "/Line"));
+                Assert.Equal("Detective", Text(D + "/TitleL"));
+                Assert.Equal("neutral", Play.Find<Image>(D + "/CharL").sprite.name);
+                Assert.False(On(D + "/CharR") || On(D + "/Back"));
+                Play.Do("call " + D + " NextClickHandler");
+                Assert.Equal("You're right. I'm sorry, Zosia. Here is your teddy.", Text(D + "/Line"));
+                Assert.Equal("Krzyś", Text(D + "/TitleR"));
+                Assert.Equal("sad", Play.Find<Image>(D + "/CharR").sprite.name);
+                Assert.True(On(D + "/Back") && !On(D + "/CharL"));
+                Play.Do("call " + D + " PrevClickHandler");
+                Assert.Equal("Krzyś, the button and the thread lead to your blanket fort.", Text(D + "/Line"));
+                Play.Do("call " + D + " Skip");
+                Play.Wait(1);
+                Assert.False(SceneManager.GetSceneByName("Dialog").isLoaded);
+                Assert.Empty(Host.Exceptions);
+            });
+        }
+
+        const string Prefs13 = "/tmp/LabJobTests.case.prefs";
+
+        [Fact]
+        public void AFinishedCaseIsSentShowsTheMoralAndRatingAndTheNextCaseUnlocksAfterARestart()
+        {
+            File.Delete(Prefs13);
+            Isolated.Run(() =>
+            {
+                Start(12, Prefs13);
+                var log = new StringWriter();
+                Console.SetError(log);
+                ToLab();
+                Assert.Equal(13, PlayerPrefs.GetInt("scenario.sc_01_TM.progress")); // saved past the dialog it resumed at
+                Play.Do("call " + D + " Skip");
+                Play.Wait(1);
+                File.WriteAllText("/tmp/ljt/x.txt", Play.Shown());
+                Assert.True(On(P + "FamilyFriendly") && On(P + "Rater"));
+                Play.Until(() => log.ToString().Contains("[API] sending succeeded: ok"));
+                Assert.Contains("/achievement\nuserId=" + Settings.userId + "&number=0", log.ToString());
+                Play.Do("call " + P + "Rater Close");
+                Play.Wait(1);
+                Assert.Equal(1, ScenarioListManager.lastUnlockedScenario);
+                Assert.Empty(Host.Exceptions);
+            });
+            Isolated.Run(() =>
+            {
+                Start(-1, Prefs13);
                 Play.Wait(2);
-                W("e.txt");
-                Play.Do("call LabUI/LabMenu/AnalyzeListPage ShowAnalysisResults");
-                Play.Wait(2);
-                W("f.txt");
-                Play.Wait(12);
-                W("g.txt");
+                Assert.Equal("sc_02_DS", ScenarioController.GetCurrentScenarioId());
+            });
+            File.Delete(Prefs13);
+        }
+
+        [Fact]
+        public void RaisedScheduledAndDroppedToastsSwitchTheirIndicators()
+        {
+            Isolated.Run(() =>
+            {
+                Start(1);
+                ToLab();
+                var room = Play.Find<LocationView>(Lab + "LocationListPage/Location0").toastListener.indicator;
+                var analyze = Play.Find<SimpleToastListener>("LabUI/BottomBar/Analyze").indicator;
+                Assert.True(room.activeSelf); // raised by the room step
+                ToastManager.Schedule("investigate.teddy_button", DateTimeHelper.GetUtc().AddSeconds(1));
+                Play.Wait(0.1f);
+                Assert.False(analyze.activeSelf);
+                Play.Until(() => analyze.activeSelf);
+                ToastManager.Drop("hidden_objects.pokoj_krzysia");
+                Assert.False(room.activeSelf);
+                Assert.True(analyze.activeSelf);
+                Assert.Empty(Host.Exceptions);
             });
         }
     }

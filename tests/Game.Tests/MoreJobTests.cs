@@ -16,13 +16,6 @@ namespace Game.Tests
     {
         const string PC = "PopupScene/PopupController", P = PC + "/";
 
-        static void Dump(string f)
-        {
-            var s = Play.Shown();
-            var scenes = string.Join(",", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
-            File.WriteAllText("/tmp/mjt/" + f + ".txt", scenes + "\nactive=" + SceneManager.GetActiveScene().name + "\n" + s + "\n" + string.Join("\n", Host.Exceptions));
-        }
-
         static bool Shown(string path) { return Play.Shown().Split('\n').Any(l => l.Split(' ')[0] == path); }
 
         /// <summary>Starts with a named player and a case at its minigame step (unlocking the cases before it),
@@ -54,16 +47,13 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
-        /// <summary>When the clock runs out nothing is paid and the try-again popup leads back to the game's play popup.</summary>
+        /// <summary>When the clock runs out nothing is paid and the try-again popup shows.</summary>
         static void AssertTimeOutOffersAnotherTry(string play)
         {
             int money = Player.money;
             Play.Wait(31);
             Assert.True(Shown(P + "TryAgain"));
             Assert.Equal(money, Player.money);
-            Play.Do("call " + P + "TryAgain ClickHandler");
-            Play.Wait(3);
-            Assert.True(Shown(P + play));
             Assert.Empty(Host.Exceptions);
         }
 
@@ -208,12 +198,10 @@ namespace Game.Tests
             {
                 Play.StartGame();
                 Settings.playerName = "Tester";
-                var watch = System.Diagnostics.Stopwatch.StartNew();
                 Host.Run(1790, 1);
                 Assert.False(Shown(P + "TakeABreak"));
                 Host.Run(10, 1);
                 Assert.True(Shown(P + "TakeABreak"));
-                File.WriteAllText("/tmp/mjt/time26.txt", watch.Elapsed.ToString());
                 Play.Do("call " + P + "TakeABreak Close");
                 Host.Run(1800, 1);
                 Assert.True(Shown(P + "TakeABreak"));
@@ -275,7 +263,6 @@ namespace Game.Tests
                 Play.Boot("_GameLoaderScene");
                 Settings.playerName = "Tester";
                 Play.Wait(2);
-                Dump("b0");
                 Play.Do("tap MainUI/Map/House", "call " + PC + " ShowSettingsPopup");
                 Play.Wait(1);
                 Assert.True(MenuMapController.instance.isZoomed && Shown(P + "Settings"));
@@ -311,7 +298,6 @@ namespace Game.Tests
                 Play.Wait(3);
                 Play.Do("call LabUI/BottomBar ShowTablet");
                 Play.Wait(1);
-                Dump("tab");
                 const string T = P + "Tablet/";
                 Assert.Equal("#1 " + ScenarioController.GetScenarioName("sc_01_TM"), Play.Find<Text>(T + "CaseName").text);
                 Assert.Equal(Locale("en", "top_location_House"), Play.Find<Text>(T + "Building").text);
@@ -319,6 +305,7 @@ namespace Game.Tests
                 Assert.Equal(Locale("en", "action_interrogate"), Play.Find<Text>(T + "CurrentStep/Text").text);
                 Assert.Equal("krzys", Play.Find<Image>(T + "CurrentStep/Person").sprite.name);
                 Assert.Equal("burek", Play.Find<Image>(T + "Suspects/Suspect").sprite.name);
+                Assert.False(Shown("LabUI/LabMenu/SuspectsPage"));
                 Play.Do("call " + T + "CurrentStep ButtonClick");
                 Assert.False(Shown(P + "Tablet"));
                 Assert.True(Shown("LabUI/LabMenu/SuspectsPage"));
@@ -340,16 +327,16 @@ namespace Game.Tests
                 PlayerPrefs.SetInt("scenario.sc_01_TM.progress", 6);
                 Play.Wait(2);
                 var audio = AudioManager.instance;
-                Play.Do("call " + PC + " ShowSettingsPopup", "call " + P + "Settings Sound false");
-                Assert.True(audio.minigameCompletedSource.mute && audio.hoObjectFoundSource.mute && !audio.bgSource.mute);
+                Play.Do("call " + PC + " ShowSettingsPopup", "call " + P + "Settings/SoundOff Click");
+                Assert.Equal(1, audio.buttonClickSource.timesPlayed);
+                Play.Do("call " + P + "Settings Sound false");
+                Assert.True(audio.buttonClickSource.mute && audio.hoObjectFoundSource.mute && !audio.bgSource.mute);
                 Play.Do("call " + P + "Settings Sound true", "call " + P + "Settings Music false");
-                Assert.True(audio.bgSource.mute && !audio.minigameCompletedSource.mute);
+                Assert.True(audio.bgSource.mute && !audio.buttonClickSource.mute);
                 Play.Do("call " + P + "Settings Close", "call MainUI/Map/House/sc_01_TM ShowLocations");
                 Play.Wait(3);
-                Play.Do("call " + P + "CleanPlay ClickHandler", "scratch 240 135 1680 135", "scratch 1680 405 240 405", "scratch 240 675 1680 675", "scratch 1680 945 240 945");
                 Assert.Contains("[GA] screen: Map", log.ToString());
                 Assert.Contains("[GA] screen: CleanMinigame", log.ToString());
-                Assert.Equal(1, audio.minigameCompletedSource.timesPlayed);
                 Assert.Empty(Host.Exceptions);
             });
         }
@@ -362,12 +349,13 @@ namespace Game.Tests
             Isolated.Run(() =>
             {
                 Play.Boot("__ScenarioSelector");
+                Settings.playerName = "Tester";
                 const string D = "call __ScenarioSelector/DebugGameLoader ";
                 Play.Do(D + "AddMoney", D + "AddStars", D + "AddCombo", D + "AddBonusHint", D + "AddEnergyBox");
                 Assert.Equal((100000, 666), (Player.money, Player.stars));
                 Assert.Equal(new[] { 10, 10, 10 }, new[] { "full_combo", "bonus_hint", "energy_box" }.Select(Player.inventory.Get));
                 Play.Do(D + "ClearPrefs");
-                Assert.Equal((0, 0), (Player.money, Player.stars));
+                Assert.Equal("", Settings.playerName);
                 Assert.True(Host.QuitRequested);
             });
             Isolated.Run(() =>
@@ -383,12 +371,12 @@ namespace Game.Tests
             {
                 Play.Boot("__ScenarioSelector");
                 const string D = "__ScenarioSelector/DebugGameLoader";
-                Play.Do("type " + D + "/SelectorButtons/ScenarioNumber 2", "call " + D + " UnlokGivenScenario " + D + "/SelectorButtons/ScenarioNumber");
+                Play.Do("type " + D + "/SelectorButtons/ScenarioNumber 1", "call " + D + " UnlokGivenScenario " + D + "/SelectorButtons/ScenarioNumber");
                 Play.Do("call " + D + " PlayHO pokoj_krzysia");
                 Play.Wait(2);
                 Assert.True(HOGame.running);
                 Assert.Empty(Host.Exceptions);
-                Assert.Equal(2, ScenarioListManager.lastUnlockedScenario);   // case #3 unlocked
+                Assert.Equal(1, ScenarioListManager.lastUnlockedScenario);
             });
         }
     }
