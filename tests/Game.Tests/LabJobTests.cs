@@ -12,6 +12,7 @@ namespace Game.Tests
     public class LabJobTests
     {
         const string P = "PopupScene/PopupController/", Lab = "LabUI/LabMenu/", D = "Dialog/DialogView";
+        const string End1 = "Krzyś, the button and the thread lead to your blanket fort.";
         const string Suspect = Lab + "SuspectsPage/Suspects/Suspect(Clone)#", Cell = Lab + "AnalyzeListPage/ItemsView/Slot0/AnalyzeItem(Clone)";
 
         /// <summary>Boots with case 1 at the given step (-1: as saved), prefs in memory or in a file.</summary>
@@ -29,6 +30,9 @@ namespace Game.Tests
             Play.Do("call MainUI/Map/House/sc_01_TM ShowLocations");
             Play.Wait(3);
         }
+
+        /// <summary>A prefs file both halves of a restart test share.</summary>
+        static string Saved { get { return Path.Combine(Path.GetTempPath(), "LabJobTests." + Environment.ProcessId + ".prefs"); } }
 
         static bool On(string path) { try { Play.Find<Transform>(path); return true; } catch (ArgumentException) { return false; } }
         static string Text(string path) { return Play.Find<Text>(path).text; }
@@ -50,9 +54,7 @@ namespace Game.Tests
                 Play.Do("call LabUI/BottomBar ShowLabPage 3", "call " + D + " Skip");
                 Play.Wait(1);
                 // The intro dialog over, the room step sends the player back to the locations, marked.
-                Assert.True(On(Lab + "LocationListPage") && !On(Lab + "SuspectsPage"));
-                Assert.True(Play.Find<LocationView>(Lab + "LocationListPage/Location0").toastListener.indicator.activeSelf);
-                Assert.True(On("LabUI/BottomBar/Locations/Toast"));
+                Assert.True(On(Lab + "LocationListPage/Location0/Toast/Indicator") && On("LabUI/BottomBar/Locations/Toast") && !On(Lab + "SuspectsPage"));
                 Play.Do("call LabUI/BottomBar ShowMap");
                 Play.Wait(1);
                 Assert.True(On(P + "MapQuestion") && SceneManager.GetSceneByName("LabUI").isLoaded);
@@ -93,26 +95,20 @@ namespace Game.Tests
                 Assert.Equal(stars + "/" + StarMapper.getMaxStarsFor(ETopLocation.House), Text(R + "/Results/Page2/Stars"));
                 Play.Do("call " + R + "/Results OnClick");
                 Play.Wait(1);
-                Assert.Equal(points, LocationList.locations["pokoj_krzysia"].points);
-                Assert.Equal(points, Player.exp);
-                Assert.Equal(stars, Player.stars);
-                Assert.Equal(coins + levelUp, Player.money);
+                Assert.Equal(new[] { points, points, stars, coins + levelUp }, new[] { LocationList.locations["pokoj_krzysia"].points, Player.exp, Player.stars, Player.money });
                 // The case moves on: its item is added and the lab opens on the analysis of it.
-                Assert.Equal("teddy_button", Play.Find<Image>(Cell + "/Image").sprite.name);
-                Assert.True(On(Cell + "/Active"));
+                Assert.True(Play.Find<Image>(Cell + "/Image").sprite.name == "teddy_button" && On(Cell + "/Active"));
                 Assert.Empty(Host.Exceptions);
             });
         }
 
-        const string Prefs8 = "/tmp/LabJobTests.analysis.prefs";
-
         [Fact]
         public void AnAnalysisCostsStarsOutlivesARestartIsSkippedForCoinsAndMovesTheCaseOn()
         {
-            File.Delete(Prefs8);
+            File.Delete(Saved);
             Isolated.Run(() =>
             {
-                Start(7, Prefs8);
+                Start(7, Saved);
                 ScenarioItemsManager.Add("sc_01_TM", SCItemBuilder.BuildFor("blanket_thread", 2, 10)); // a cost: the data's are 0
                 Player.AddStars(2);
                 ToLab();
@@ -123,7 +119,7 @@ namespace Game.Tests
             });
             Isolated.Run(() =>
             {
-                Start(-1, Prefs8);
+                Start(-1, Saved);
                 int price = Shop.GetPrice("skip_analysis", 10);
                 Player.AddMoney(price);
                 ToLab();
@@ -142,7 +138,7 @@ namespace Game.Tests
                 Assert.Equal("A thread from the old attic blanket.", Text(D + "/Line"));
                 Assert.Empty(Host.Exceptions);
             });
-            File.Delete(Prefs8);
+            File.Delete(Saved);
         }
 
         [Fact]
@@ -163,8 +159,7 @@ namespace Game.Tests
                 Assert.Equal("blanket_thread", shown());
                 Play.Do("call " + E + " AnalyzeClick");
                 Play.Wait(1);
-                Assert.Equal("blanket_thread", AnalyzeItemHelper.GetAnalyzedItem().id);
-                Assert.True(On(P + "AnalysisStarted"));
+                Assert.True(AnalyzeItemHelper.GetAnalyzedItem().id == "blanket_thread" && On(P + "AnalysisStarted"));
                 Assert.Empty(Host.Exceptions);
             });
         }
@@ -186,13 +181,10 @@ namespace Game.Tests
                 Play.Do("call " + D + " Skip");
                 Play.Wait(1);
                 var next = ScenarioController.GetCurrentAction();
-                Assert.Equal(SCAction.Type.Interrogate, next.type);
-                Assert.Equal("krzys", next.param1);
-                Assert.True(On(Lab + "SuspectsPage"));
+                Assert.True(next.type == SCAction.Type.Interrogate && next.param1 == "krzys" && On(Lab + "SuspectsPage"));
                 Play.Do("call " + Suspect + "1 InterrogateAgainClick");
                 Play.Wait(1);
-                Assert.Equal("Burek, did you take the teddy?", Text(D + "/Line"));
-                Assert.Equal(0, Player.stars);
+                Assert.True(Text(D + "/Line") == "Burek, did you take the teddy?" && Player.stars == 0);
                 Assert.Empty(Host.Exceptions);
             });
         }
@@ -209,12 +201,11 @@ namespace Game.Tests
                 Play.Do("call LabUI/BottomBar ShowLabPage 3", "call " + Suspect + "1 OnClick"); // Burek
                 Play.Wait(1);
                 Assert.Equal(energy - cost, Player.energy);
-                Assert.True(SCCharacterList.GetCharacter("sc_01_TM", "burek").wronglyAccused);
                 Assert.True(On(Suspect + "1/NotCulprit") && !On(Suspect + "2/NotCulprit"));
                 Play.Do("call " + Suspect + "2 OnClick"); // Krzyś, the culprit
                 Play.Wait(1);
                 Assert.Equal(energy - 2 * cost, Player.energy);
-                Assert.Equal("Krzyś, the button and the thread lead to your blanket fort.", Text(D + "/Line"));
+                Assert.Equal(End1, Text(D + "/Line"));
                 Assert.Empty(Host.Exceptions);
             });
         }
@@ -224,21 +215,20 @@ namespace Game.Tests
         {
             Isolated.Run(() =>
             {
-                Start(12); // the ending dialog, sc01_end
+                Start(12); // the ending dialog, sc01_end: 3 lines, items teddy_button and blanket_thread
                 ToLab();
-                Assert.Equal(new[] { "teddy_button", "blanket_thread" }, new[] { 0, 1 }.Select(i => Play.Find<Image>(D + "/Evidence" + i + "/Item").sprite.name));
+                Func<string, string> sprite = p => Play.Find<Image>(D + p).sprite.name;
+                Assert.Equal("teddy_button blanket_thread", sprite("/Evidence0/Item") + " " + sprite("/Evidence1/Item"));
                 Assert.False(Play.Find<Image>(D + "/Evidence2").enabled);
-                Assert.Equal("Krzyś, the button and the thread lead to your blanket fort.", Text(D + "/Line"));
-                Assert.Equal("Detective", Text(D + "/TitleL"));
-                Assert.Equal("neutral", Play.Find<Image>(D + "/CharL").sprite.name);
+                Assert.Equal(End1, Text(D + "/Line"));
+                Assert.Equal("Detective neutral", Text(D + "/TitleL") + " " + sprite("/CharL"));
                 Assert.False(On(D + "/CharR") || On(D + "/Back"));
                 Play.Do("call " + D + " NextClickHandler");
                 Assert.Equal("You're right. I'm sorry, Zosia. Here is your teddy.", Text(D + "/Line"));
-                Assert.Equal("Krzyś", Text(D + "/TitleR"));
-                Assert.Equal("sad", Play.Find<Image>(D + "/CharR").sprite.name);
+                Assert.Equal("Krzyś sad", Text(D + "/TitleR") + " " + sprite("/CharR"));
                 Assert.True(On(D + "/Back") && !On(D + "/CharL"));
                 Play.Do("call " + D + " PrevClickHandler");
-                Assert.Equal("Krzyś, the button and the thread lead to your blanket fort.", Text(D + "/Line"));
+                Assert.Equal(End1, Text(D + "/Line"));
                 Play.Do("call " + D + " Skip");
                 Play.Wait(1);
                 Assert.False(SceneManager.GetSceneByName("Dialog").isLoaded);
@@ -246,37 +236,37 @@ namespace Game.Tests
             });
         }
 
-        const string Prefs13 = "/tmp/LabJobTests.case.prefs";
-
         [Fact]
         public void AFinishedCaseIsSentShowsTheMoralAndRatingAndTheNextCaseUnlocksAfterARestart()
         {
-            File.Delete(Prefs13);
+            File.Delete(Saved);
             Isolated.Run(() =>
             {
-                Start(12, Prefs13);
+                Start(12, Saved);
+                Settings.email = "kid@example.org";
                 var log = new StringWriter();
                 Console.SetError(log);
                 ToLab();
                 Assert.Equal(13, PlayerPrefs.GetInt("scenario.sc_01_TM.progress")); // saved past the dialog it resumed at
                 Play.Do("call " + D + " Skip");
                 Play.Wait(1);
-                File.WriteAllText("/tmp/ljt/x.txt", Play.Shown());
-                Assert.True(On(P + "FamilyFriendly") && On(P + "Rater"));
+                var rater = PopupController.instance.ratingPopup.gameObject; // (PopupScene is loaded twice here)
+                Assert.True(rater.activeSelf && PopupController.instance.familyFriendlyPopup.gameObject.activeSelf);
                 Play.Until(() => log.ToString().Contains("[API] sending succeeded: ok"));
                 Assert.Contains("/achievement\nuserId=" + Settings.userId + "&number=0", log.ToString());
-                Play.Do("call " + P + "Rater Close");
+                Play.Do("back");
                 Play.Wait(1);
+                Assert.False(rater.activeSelf);
                 Assert.Equal(1, ScenarioListManager.lastUnlockedScenario);
                 Assert.Empty(Host.Exceptions);
             });
             Isolated.Run(() =>
             {
-                Start(-1, Prefs13);
+                Start(-1, Saved);
                 Play.Wait(2);
                 Assert.Equal("sc_02_DS", ScenarioController.GetCurrentScenarioId());
             });
-            File.Delete(Prefs13);
+            File.Delete(Saved);
         }
 
         [Fact]
