@@ -253,7 +253,7 @@ namespace GamePlayer
             {
                 var s = Kit.Make<DummyGameStarter>(starter, (Transform)null, false);
                 s.itemsToFind = toFind;
-                s.tag = starter == "DebugStarter" ? "DEBUG" : "Untagged";
+                s.gameObject.tag = starter == "DebugStarter" ? "DEBUG" : "Untagged";
             }
             Kit.Make<EventSystem>("EventSystem");
         }

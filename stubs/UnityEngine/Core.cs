@@ -17,7 +17,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         internal static void Advance(float dt)
         {
             deltaTime = dt;
@@ -74,7 +73,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get; internal set; }
     }
 
     public static class Resources
@@ -115,7 +113,7 @@ namespace UnityEngine
             else if (image && (type == typeof(Sprite) || type == typeof(Object)))
                 o = new Sprite { name = name, texture = ReadTexture(file, name) };
             else if (!image && (type == typeof(TextAsset) || type == typeof(Object)))
-                o = new TextAsset { name = name, text = File.ReadAllText(file), bytes = File.ReadAllBytes(file) };
+                o = new TextAsset { name = name, text = File.ReadAllText(file) };
             if (o != null) cache[key] = o;
             return o;
         }
@@ -139,7 +137,6 @@ namespace UnityEngine
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
     }
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
@@ -207,7 +204,7 @@ namespace UnityEngine
     }
 
     /// <summary>A real HTTP request, GET or a form POST, done in the background.</summary>
-    public class WWW : IDisposable
+    public class WWW
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Task task;
@@ -243,15 +240,12 @@ namespace UnityEngine
         public bool isDone { get { return task.IsCompleted; } }
         public string text { get { return isDone ? _text : null; } }
         public string error { get { return isDone ? _error : null; } }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(text ?? ""); } }
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? ""); }
-        public void Dispose() { }
     }
 
     public static class JsonUtility
     {
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
         public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
-        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
     }
 }

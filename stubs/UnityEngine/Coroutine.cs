@@ -40,7 +40,6 @@ namespace UnityEngine
             if (w is AsyncOperation op) return op.isDone;
             if (w is WWW www) return www.isDone;
             if (w is Coroutine co) return co.finished;
-            if (w is CustomYieldInstruction cy) return !cy.keepWaiting;
             return Host.frameCount > waitFrame;
         }
 
@@ -92,17 +91,9 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float time) { seconds = time; }
     }
 
-    public class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction
-    {
-        public abstract bool keepWaiting { get; }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation = true;
     }
 }

@@ -59,25 +59,21 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; internal set; }
-        public Rect rect { get { return new Rect(0, 0, texture.width, texture.height); } }
     }
 
     public class Material
     {
         public Texture mainTexture;
-        public Color color = Color.white;
     }
 
     public class Renderer : Behaviour
     {
         public Material material = new Material();
-        public Material sharedMaterial { get { return material; } set { material = value; } }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public class AudioClip : Object { }
@@ -86,17 +82,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool mute;
-        public bool loop;
-        public float volume = 1f;
-        public bool isPlaying { get; private set; }
         /// <summary>Host API: how many times the sound was started, as a listener would hear.</summary>
         [NonSerialized] public int timesPlayed;
-        public void Play()
-        {
-            isPlaying = true;
-            timesPlayed++;
-        }
-        public void Stop() { isPlaying = false; }
+        public void Play() { timesPlayed++; }
     }
 
     public struct LayerMask
@@ -115,9 +103,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public Vector2 textureCoord;
-        public float distance;
         public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
@@ -132,13 +118,9 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
-        public bool orthographic = true;
-        public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
 
         /// <summary>Screen and world coincide: the ray starts at the screen point.</summary>
         public Ray ScreenPointToRay(Vector3 pos) { return new Ray(new Vector3(pos.x, pos.y, -1000f), Vector3.forward); }
-        public Vector3 ScreenToWorldPoint(Vector3 pos) { return pos; }
-        public Vector3 WorldToScreenPoint(Vector3 pos) { return pos; }
     }
 
     public static class Physics
@@ -161,21 +143,16 @@ namespace UnityEngine
             var bs = best.transform.lossyScale;
             float bw = best.size.x * bs.x, bh = best.size.y * bs.y;
             hitInfo.collider = best;
-            hitInfo.point = new Vector3(ray.origin.x, ray.origin.y, bp.z);
             hitInfo.textureCoord = new Vector2((ray.origin.x - (bp.x - bw / 2)) / bw, (ray.origin.y - (bp.y - bh / 2)) / bh);
-            hitInfo.distance = bp.z - ray.origin.z;
             return true;
         }
     }
 
-    public enum KeyCode { None, Escape, Return, Space }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { None, Escape }
 
     public struct Touch
     {
         public int fingerId;
-        public Vector2 position;
-        public TouchPhase phase;
     }
 
     public static class Input
@@ -210,10 +187,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return button == 0 && !held && wasHeld; }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
         public static int touchCount { get { return held || wasHeld ? 1 : 0; } }
-        public static Touch GetTouch(int index)
-        {
-            var phase = held && !wasHeld ? TouchPhase.Began : held ? TouchPhase.Moved : TouchPhase.Ended;
-            return new Touch { fingerId = 0, position = mousePosition, phase = phase };
-        }
+        public static Touch GetTouch(int index) { return new Touch { fingerId = index }; }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         internal static readonly List<Component> components = new List<Component>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
-        static readonly List<Tuple<float, Action, object>> scheduled = new List<Tuple<float, Action, object>>();
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         internal static Scene dontDestroyScene = new Scene(new SceneData("DontDestroyOnLoad", true));
         internal static int constructing;
@@ -38,7 +37,7 @@ namespace UnityEngine
             if (constructing == 0) AwakenAll(components.Where(c => !before.Contains(c)).ToList());
         }
 
-        /// <summary>Runs one frame: Start, Update, invokes, coroutines, then end-of-frame work.</summary>
+        /// <summary>Runs one frame: Start, Update, coroutines, then end-of-frame work.</summary>
         public static void Frame(float deltaTime)
         {
             frameCount++;
@@ -51,11 +50,6 @@ namespace UnityEngine
                 }
             foreach (var mb in Behaviours())
                 if (mb.started && mb.isActiveAndEnabled) Call(mb, "Update", null);
-            foreach (var s in scheduled.Where(s => s.Item1 <= Time.time).ToList())
-            {
-                scheduled.Remove(s);
-                Guard(s.Item2);
-            }
             foreach (var mb in Behaviours())
                 foreach (var co in mb.coroutines.ToArray()) co.Step();
             foreach (var mb in Behaviours())
@@ -85,7 +79,6 @@ namespace UnityEngine
             foreach (var c in components) c.gameObject.destroyed = true;
             components.Clear();
             pendingDestroy.Clear();
-            scheduled.Clear();
             Exceptions.Clear();
             OpenedUrls.Clear();
             QuitRequested = false;
@@ -100,16 +93,6 @@ namespace UnityEngine
         }
 
         internal static void Register(Component c) { components.Add(c); }
-
-        internal static void Schedule(float time, Action a, object owner = null) { scheduled.Add(Tuple.Create(time, a, owner)); }
-        internal static void CancelScheduled(object owner) { scheduled.RemoveAll(s => s.Item3 == owner); }
-        internal static bool HasScheduled(object owner) { return scheduled.Any(s => s.Item3 == owner); }
-
-        internal static void Guard(Action a)
-        {
-            try { a(); }
-            catch (Exception e) { Report(e); }
-        }
 
         public static void Report(Exception e)
         {
@@ -244,7 +227,7 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        internal static Object Clone(Object original, Transform parent)
+        internal static Object Clone(Object original)
         {
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
             if (srcGo == null)
@@ -257,11 +240,11 @@ namespace UnityEngine
             GameObject result = null;
             Construct(() =>
             {
-                result = CopyTree(srcGo.transform, parent, map);
+                result = CopyTree(srcGo.transform, null, map);
                 result.name = srcGo.name + "(Clone)";
                 foreach (var pair in map.ToList())
                     if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
-                if (parent == null) result.transform.localPosition = srcGo.transform.position;
+                result.transform.localPosition = srcGo.transform.position;
             });
             return (Object)map[original];
         }

@@ -32,12 +32,9 @@ namespace UnityEngine
         public override int GetHashCode() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t)
+        public static void Destroy(Object obj)
         {
-            if (IsNull(obj)) return;
-            if (t <= 0f) Host.pendingDestroy.Add(obj);
-            else Host.Schedule(Time.time + t, () => Destroy(obj));
+            if (!IsNull(obj)) Host.pendingDestroy.Add(obj);
         }
         public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
@@ -47,26 +44,10 @@ namespace UnityEngine
             go.transform.root.gameObject.MoveToScene(Host.dontDestroyScene);
         }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Host.Clone(original, parent); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            var copy = (T)Host.Clone(original, null);
-            var go = copy as GameObject ?? (copy as Component)?.gameObject;
-            if (go != null) go.transform.position = position;
-            return copy;
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            var copy = (T)Host.Clone(original, parent);
-            var go = copy as GameObject ?? (copy as Component)?.gameObject;
-            if (go != null) go.transform.position = position;
-            return copy;
-        }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original); }
 
         public static T[] FindObjectsOfType<T>() where T : Object { return Host.AllComponents<T>(false).ToArray(); }
         public static T FindObjectOfType<T>() where T : Object { return Host.AllComponents<T>(false).FirstOrDefault(); }
-        public static Object FindObjectOfType(Type type) { return Host.AllComponents<Component>(false).FirstOrDefault(c => type.IsInstanceOfType(c)); }
         public static Object[] FindObjectsOfType(Type type) { return Host.AllComponents<Component>(false).Where(c => type.IsInstanceOfType(c)).ToArray(); }
     }
 
@@ -79,16 +60,13 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, new Type[0]) { }
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             _scene = SceneManagement.SceneManager.constructionScene;
             _scene.data.roots.Add(this);
             _transform = new RectTransform();
             Attach(_transform);
-            foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform { get { return _transform; } }
@@ -108,8 +86,6 @@ namespace UnityEngine
             bool after = activeInHierarchy;
             if (before != after) Host.ActivationChanged(this, after);
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         internal void Attach(Component c)
         {
@@ -141,39 +117,15 @@ namespace UnityEngine
         public T GetComponent<T>() { return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault(); }
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
-        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return _transform.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
-                .SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = _transform; t != null; t = t.parent)
-            {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
-        public void SendMessage(string methodName, object value)
+        public void SendMessage(string methodName)
         {
-            foreach (var c in components.OfType<MonoBehaviour>().ToArray()) Host.Call(c, methodName, value);
+            foreach (var c in components.OfType<MonoBehaviour>().ToArray()) Host.Call(c, methodName, null);
         }
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null); }
-        public void BroadcastMessage(string methodName, object parameter)
+        public void BroadcastMessage(string methodName)
         {
             foreach (var t in _transform.SelfAndDescendants().ToArray())
-                if (t.gameObject.activeInHierarchy) t.gameObject.SendMessage(methodName, parameter);
-        }
-
-        public static GameObject Find(string name)
-        {
-            return Host.AllGameObjects(false).FirstOrDefault(g => g.name == name);
+                if (t.gameObject.activeInHierarchy) t.gameObject.SendMessage(methodName);
         }
     }
 
@@ -185,21 +137,10 @@ namespace UnityEngine
         public GameObject gameObject { get { return _gameObject; } }
         public Transform transform { get { return _gameObject._transform; } }
         public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
-        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
-        public void BroadcastMessage(string methodName) { _gameObject.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object parameter) { _gameObject.BroadcastMessage(methodName, parameter); }
-        public bool CompareTag(string t) { return _gameObject.CompareTag(t); }
     }
 
     public class Behaviour : Component
@@ -239,27 +180,13 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)Host.Call(this, methodName, null));
-        }
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (var co in coroutines.Where(c => c.Runs(routine)).ToArray()) co.Stop();
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
         public void StopAllCoroutines()
         {
             foreach (var co in coroutines.ToArray()) co.Stop();
         }
-
-        public void Invoke(string methodName, float time)
-        {
-            Host.Schedule(Time.time + time, () => { if (this != null) Host.Call(this, methodName, null); }, this);
-        }
-        public void CancelInvoke() { Host.CancelScheduled(this); }
-        public bool IsInvoking() { return Host.HasScheduled(this); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -23,14 +23,7 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return data == null ? null : data.name; } }
         public bool isLoaded { get { return data != null && data.isLoaded; } }
-        public bool IsValid() { return data != null; }
-        public int rootCount { get { return data == null ? 0 : data.roots.Count; } }
         public GameObject[] GetRootGameObjects() { return data.roots.Where(g => !g.destroyed).ToArray(); }
-
-        public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-        public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
-        public override bool Equals(object o) { return o is Scene s && s.data == data; }
-        public override int GetHashCode() { return data == null ? 0 : data.GetHashCode(); }
     }
 
     public static class SceneManager
@@ -100,7 +93,6 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single || active == null || !active.isLoaded) active = data;
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
@@ -114,12 +106,6 @@ namespace UnityEngine.SceneManagement
             if (s == null) return false;
             Unload(s);
             return true;
-        }
-        public static bool UnloadScene(Scene scene) { return scene.isLoaded && UnloadScene(scene.name); }
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            UnloadScene(sceneName);
-            return new AsyncOperation { isDone = true, progress = 1f };
         }
 
         public static void MoveGameObjectToScene(GameObject go, Scene scene) { go.MoveToScene(scene); }
