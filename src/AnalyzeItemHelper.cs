@@ -69,9 +69,7 @@ public static class AnalyzeItemHelper
             itemInAnalysis = SCItemBuilder.Deserialize(PlayerPrefs.GetString(ANALYZED_ITEM));
             if (itemInAnalysis != default(SCItem))
             {
-                // Only the relaunched delay is set here; analyzeTimerToken is not assigned, so
-                // SkipWaitTime cannot cancel a timer started this way.
-                PersistentAnchor.InvokeRealtimeOnAnchor(AnalysisComplete, Mathf.Max(0, (float)(analyzeEndTime - DateTimeHelper.GetUtc()).TotalSeconds));
+                analyzeTimerToken = PersistentAnchor.InvokeRealtimeOnAnchor(AnalysisComplete, Mathf.Max(0, (float)(analyzeEndTime - DateTimeHelper.GetUtc()).TotalSeconds));
             }
         }
     }

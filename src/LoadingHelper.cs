@@ -38,7 +38,8 @@ public static class LoadingHelper
         LoadingView.instance.SetProgress(1);
 
         yield return null;
-        //a frame later finish loading
-        SceneManager.UnloadScene("InBetweenLoader");
+        //a frame later finish loading, unless a load started meanwhile has replaced the scenes
+        if (SceneManager.GetSceneByName(scene).isLoaded)
+            SceneManager.UnloadScene("InBetweenLoader");
     }
 }

@@ -100,10 +100,16 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
+        /// <summary>As in Unity, the last loaded scene is not unloaded: the call returns false.</summary>
         public static bool UnloadScene(string sceneName)
         {
             var s = loaded.FirstOrDefault(x => x.name == sceneName);
             if (s == null) return false;
+            if (loaded.Count == 1)
+            {
+                Debug.LogWarning("Unloading the last loaded scene " + sceneName + " is not supported");
+                return false;
+            }
             Unload(s);
             return true;
         }

@@ -136,6 +136,9 @@ namespace Game.Tests
                 Play.Do("call LabUI/BottomBar ShowLabPage 2", "call " + Cell + " OnClick");
                 Play.Wait(1);
                 Assert.Equal("A thread from the old attic blanket.", Text(D + "/Line"));
+                // The skipped timer is cancelled: the original end time passes without a second completion.
+                Play.Wait(11);
+                Assert.Equal(1, Achievements.GetCurrentAchievement(Achievement.Type.InvestigatedItems).currentValue);
                 Assert.Empty(Host.Exceptions);
             });
             File.Delete(Saved);

@@ -47,45 +47,46 @@ namespace Game.Tests
             Assert.Empty(Host.Exceptions);
         }
 
-        /// <summary>When the clock runs out nothing is paid and the try-again popup shows.</summary>
-        static void AssertTimeOutOffersAnotherTry(string play)
+        /// <summary>When the clock runs out nothing is paid and the try-again popup shows; its Play
+        /// opens the minigame's play popup again, which starts the second try.</summary>
+        static void TimeOutAndTryAgain(string play)
         {
             int money = Player.money;
             Play.Wait(31);
             Assert.True(Shown(P + "TryAgain"));
             Assert.Equal(money, Player.money);
+            Play.Do("call " + P + "TryAgain ClickHandler");
+            Play.Wait(3);
+            Play.Do("call " + P + play + " ClickHandler");
             Assert.Empty(Host.Exceptions);
         }
 
         // ---- 14: scratch minigame ----
 
         [Fact]
-        public void ScratchingOffTheDirtInTimePaysAndATimeOutOffersAnotherTry()
+        public void ScratchingOffTheDirtInTimeOnASecondTryAfterATimeOutPays()
         {
             Isolated.Run(() =>
             {
                 PlayMinigame("House", "sc_01_TM", 6, 0, "CleanPlay");
+                TimeOutAndTryAgain("CleanPlay");
                 int money = Player.money, exp = Player.exp;
                 Play.Do("scratch 240 135 1680 135", "scratch 1680 405 240 405", "scratch 240 675 1680 675");
                 Assert.False(Shown("CleanMinigame/Canvas/WinFX"));
                 Play.Do("scratch 1680 945 240 945");
                 AssertWinPaid(Left("CleanMinigame"), money, exp, "sc_01_TM", 6);
             });
-            Isolated.Run(() =>
-            {
-                PlayMinigame("House", "sc_01_TM", 6, 0, "CleanPlay");
-                AssertTimeOutOffersAnotherTry("CleanPlay");
-            });
         }
 
         // ---- 15: find minigame ----
 
         [Fact]
-        public void DraggingEveryItemOutOfTheMiddleInTimePaysAndATimeOutOffersAnotherTry()
+        public void DraggingEveryItemOutOfTheMiddleInTimeOnASecondTryAfterATimeOutPays()
         {
             Isolated.Run(() =>
             {
                 PlayMinigame("School", "sc_02_DS", 7, 1, "FindPlay");
+                TimeOutAndTryAgain("FindPlay");
                 int money = Player.money, exp = Player.exp;
                 Play.Wait(5);
                 const string items = "drag FindMinigame/Canvas/Items/";
@@ -94,21 +95,17 @@ namespace Game.Tests
                 Play.Do(items + "crumbs 100 100");
                 AssertWinPaid(Left("FindMinigame"), money, exp, "sc_02_DS", 7);
             });
-            Isolated.Run(() =>
-            {
-                PlayMinigame("School", "sc_02_DS", 7, 1, "FindPlay");
-                AssertTimeOutOffersAnotherTry("FindPlay");
-            });
         }
 
         // ---- 16: puzzle ----
 
         [Fact]
-        public void DroppingEveryPieceOnItsTargetInTimePaysAndATimeOutOffersAnotherTry()
+        public void DroppingEveryPieceOnItsTargetInTimeOnASecondTryAfterATimeOutPays()
         {
             Isolated.Run(() =>
             {
                 PlayMinigame("Park", "sc_03_LO", 7, 2, "PuzzlePlay");
+                TimeOutAndTryAgain("PuzzlePlay");
                 int money = Player.money, exp = Player.exp;
                 Play.Wait(5);
                 const string pz = "drop Puzzle_01/Canvas/";
@@ -117,11 +114,6 @@ namespace Game.Tests
                 Assert.False(Shown("Puzzle_01/Canvas/WinFX"));
                 Play.Do(pz + "Piece1 Puzzle_01/Canvas/Target1");
                 AssertWinPaid(Left("Puzzle_01"), money, exp, "sc_03_LO", 7);
-            });
-            Isolated.Run(() =>
-            {
-                PlayMinigame("Park", "sc_03_LO", 7, 2, "PuzzlePlay");
-                AssertTimeOutOffersAnotherTry("PuzzlePlay");
             });
         }
 
