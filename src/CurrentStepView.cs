@@ -26,10 +26,6 @@ public class CurrentStepView : MonoBehaviour, IRefreshable
     public UI.Image img_interrogate;
     public UI.Text txt;
 
-    /// <summary>
-    /// IndicateCulprit does not assign this, so the button keeps the page from the previous action
-    /// type.
-    /// </summary>
     private ELabPage redirectTo;
 
     private void OnEnable()
@@ -84,6 +80,7 @@ public class CurrentStepView : MonoBehaviour, IRefreshable
                 img_item.enabled = false;
                 img_person.enabled = false;
                 img_interrogate.enabled = true;
+                redirectTo = ELabPage.IndicateCulprit;
                 break;
         }
     }

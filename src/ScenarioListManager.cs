@@ -33,11 +33,9 @@ public static class ScenarioListManager {
 
 			return _lastUnlockedScenario;
 		}
-		// The assigned value is ignored: any assignment, including ++, stores the old value plus
-		// one and increments the cache.
 		set {
-			PlayerPrefs.SetInt(UNLOCKED_SCENARIO_KEY, lastUnlockedScenario + 1);
-			_lastUnlockedScenario++;
+			PlayerPrefs.SetInt(UNLOCKED_SCENARIO_KEY, value);
+			_lastUnlockedScenario = value;
 			PlayerPrefs.Save();
 		}
 	}

@@ -66,7 +66,7 @@ namespace Game.Tests
             Isolated.Run(() =>
             {
                 Boot();
-                ScenarioListManager.lastUnlockedScenario = 0;            // case 1 done, case 2 at school current
+                ScenarioListManager.lastUnlockedScenario = 1;            // case 1 done, case 2 at school current
                 Play.Wait(2);
                 var cam = MenuMapController.instance.GetComponent<Camera>();
                 Assert.True(Shows("MainUI/Map/School/Target"));
@@ -121,7 +121,7 @@ namespace Game.Tests
             Isolated.Run(() =>
             {
                 Boot();
-                ScenarioListManager.lastUnlockedScenario = 0;            // case 2, at school, unlocked
+                ScenarioListManager.lastUnlockedScenario = 1;            // case 2, at school, unlocked
                 Play.Wait(2);
                 Assert.Equal("Every case at home is solved! Next stop: school.", Text(P + "ChapterEnd/Message"));
                 Assert.Empty(Host.Exceptions);

@@ -24,7 +24,7 @@ namespace Game.Tests
         {
             Play.Boot("_GameLoaderScene");
             Settings.playerName = "Tester";
-            for (int i = 0; i < unlocks; i++) ScenarioListManager.lastUnlockedScenario = 0;
+            ScenarioListManager.lastUnlockedScenario = unlocks;
             PlayerPrefs.SetInt("scenario." + caseId + ".progress", step);
             Play.Wait(2);
             Play.Do("call MainUI/Map/" + building + "/" + caseId + " ShowLocations");
@@ -282,7 +282,7 @@ namespace Game.Tests
             {
                 Play.Boot("_GameLoaderScene");
                 Settings.playerName = "Tester";
-                PlayerPrefs.SetInt("scenario.sc_01_TM.progress", 10);   // of 14 steps: question krzys
+                PlayerPrefs.SetInt("scenario.sc_01_TM.progress", 11);   // of 14 steps: accuse krzys
                 SCCharacterList.AddIfNotPresent("sc_01_TM", SCCharacter.Deserialize("krzys|Krzyś|sc01_krzys|1|0|0|0|krzys"));
                 SCCharacterList.AddIfNotPresent("sc_01_TM", SCCharacter.Deserialize("burek|Burek|sc01_burek|0|1|0|0|burek"));
                 Play.Wait(2);
@@ -293,9 +293,9 @@ namespace Game.Tests
                 const string T = P + "Tablet/";
                 Assert.Equal("#1 " + ScenarioController.GetScenarioName("sc_01_TM"), Play.Find<Text>(T + "CaseName").text);
                 Assert.Equal(Locale("en", "top_location_House"), Play.Find<Text>(T + "Building").text);
-                Assert.Equal(10f / 14, Play.Find<Image>(T + "Progress/Fill").fillAmount, 3);
-                Assert.Equal(Locale("en", "action_interrogate"), Play.Find<Text>(T + "CurrentStep/Text").text);
-                Assert.Equal("krzys", Play.Find<Image>(T + "CurrentStep/Person").sprite.name);
+                Assert.Equal(11f / 14, Play.Find<Image>(T + "Progress/Fill").fillAmount, 3);
+                Assert.Equal(Locale("en", "action_indicate_culprit"), Play.Find<Text>(T + "CurrentStep/Text").text);
+                Assert.True(Play.Find<Image>(T + "CurrentStep/Accuse").enabled);
                 Assert.Equal("burek", Play.Find<Image>(T + "Suspects/Suspect").sprite.name);
                 Assert.False(Shown("LabUI/LabMenu/SuspectsPage"));
                 Play.Do("call " + T + "CurrentStep ButtonClick");
@@ -363,12 +363,12 @@ namespace Game.Tests
             {
                 Play.Boot("__ScenarioSelector");
                 const string D = "__ScenarioSelector/DebugGameLoader";
-                Play.Do("type " + D + "/SelectorButtons/ScenarioNumber 1", "call " + D + " UnlokGivenScenario " + D + "/SelectorButtons/ScenarioNumber");
+                Play.Do("type " + D + "/SelectorButtons/ScenarioNumber 2", "call " + D + " UnlokGivenScenario " + D + "/SelectorButtons/ScenarioNumber");
                 Play.Do("call " + D + " PlayHO pokoj_krzysia");
                 Play.Wait(2);
                 Assert.True(HOGame.running);
                 Assert.Empty(Host.Exceptions);
-                Assert.Equal(1, ScenarioListManager.lastUnlockedScenario);
+                Assert.Equal(2, ScenarioListManager.lastUnlockedScenario);
             });
         }
     }
