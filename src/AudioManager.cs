@@ -48,8 +48,7 @@ public class AudioManager : MonoBehaviour, IRefreshable
 
     public void PlayMinigameCompleted()
     {
-        // This plays the hint source, not minigameCompletedSource.
-        hoHintSource.Play();
+        minigameCompletedSource.Play();
     }
 
     public void PlayButtonClick()

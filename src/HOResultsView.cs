@@ -68,6 +68,7 @@ public class HOResultsView : MonoBehaviour, IHardwareBackable {
 		// Reads stars again here, expecting the location to have been updated with the new points
 		// while page1 was shown.
 		endStars = LocationList.locations[location_id].stars;
+		endPoints = LocationList.locations[location_id].pointsToNextStar;
 		float t = 0.0f;
 		// stopAnimation lets a click jump to the final values.
 		while(!stopAnimation && t < ANIM_TIME) {

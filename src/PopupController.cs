@@ -550,6 +550,8 @@ public class PopupController : MonoBehaviour
 
     public static void ShowDailyRewardPopup(int day)
     {
+        // Active from the request on, so a popup waiting for it does not open in the frame before.
+        DailyRewardPopup.popupActive = true;
         PersistentAnchor.StartCoroutineOnAnchor(ShowDailyRewardsPopupC(day));
     }
 

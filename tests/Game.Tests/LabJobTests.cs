@@ -92,7 +92,9 @@ namespace Game.Tests
                     new[] { "Time", "Points", "Coins" }.Select(t => Text(R + "/Results/Page1/" + t)));
                 int stars = Mathf.FloorToInt(StarMapper.map(points, ETopLocation.House)), levelUp = int.Parse(Text(P + "LevelUp/Money"));
                 Play.Do("call " + R + "/Results OnClick", "call " + R + "/Results OnClick");
+                Play.Wait(0.1f);
                 Assert.Equal(stars + "/" + StarMapper.getMaxStarsFor(ETopLocation.House), Text(R + "/Results/Page2/Stars"));
+                Assert.Equal(LocationList.locations["pokoj_krzysia"].pointsToNextStar + " points to the next star", Text(R + "/Results/Page2/PointsToNextStar"));
                 Play.Do("call " + R + "/Results OnClick");
                 Play.Wait(1);
                 Assert.Equal(new[] { points, points, stars, coins + levelUp }, new[] { LocationList.locations["pokoj_krzysia"].points, Player.exp, Player.stars, Player.money });

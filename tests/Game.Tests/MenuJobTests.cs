@@ -122,7 +122,14 @@ namespace Game.Tests
             {
                 Boot();
                 ScenarioListManager.lastUnlockedScenario = 1;            // case 2, at school, unlocked
+                Clock.At(DateTime.UtcNow.AddDays(-1));                   // a login yesterday: a reward is due
+                DailyRewardChecker.CheckReward();
+                Clock.At(DateTime.UtcNow);
                 Play.Wait(2);
+                // The chapter end waits for the daily reward to close.
+                Assert.True(Shows(P + "DailyReward") && !Shows(P + "ChapterEnd"));
+                Play.Do("call " + P + "DailyReward Close");
+                Play.Wait(0.5f);
                 Assert.Equal("Every case at home is solved! Next stop: school.", Text(P + "ChapterEnd/Message"));
                 Assert.Empty(Host.Exceptions);
             });

@@ -329,6 +329,10 @@ namespace Game.Tests
                 Play.Wait(3);
                 Assert.Contains("[GA] screen: Map", log.ToString());
                 Assert.Contains("[GA] screen: CleanMinigame", log.ToString());
+                Play.Do("call " + P + "CleanPlay ClickHandler", "scratch 240 135 1680 135", "scratch 1680 405 240 405",
+                    "scratch 240 675 1680 675", "scratch 1680 945 240 945");
+                Play.Wait(1);
+                Assert.Equal((1, 0), (audio.minigameCompletedSource.timesPlayed, audio.hoHintSource.timesPlayed));
                 Assert.Empty(Host.Exceptions);
             });
         }
