@@ -6,6 +6,8 @@ cd "$(dirname "$0")"
 dotnet build stubs/Player/Player.csproj -v q -nologo >&2
 dotnet build stubs/ApiServer/ApiServer.csproj -v q -nologo >&2
 port=${API_SERVER_PORT:-8085}
+prefs=${GAME_PREFS:-playerprefs.txt}
+export API_SERVER_USERS=${API_SERVER_USERS:-$(dirname "$prefs")/server-users.txt}
 dotnet stubs/ApiServer/bin/Debug/net10.0/ApiServer.dll "$port" > "${TMPDIR:-/tmp}/game-server.log" &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT

@@ -7,7 +7,8 @@
 // Listens on 127.0.0.1 only and never forwards anything. It also serves as the HTTP proxy target
 // for the fixed baseURL (http_proxy=http://127.0.0.1:PORT): absolute-form request targets are
 // accepted and only the path's ending is matched, so any base path prefix is ignored.
-// Users and progress live in memory while it runs; every request is logged to stdout.
+// Users and progress live in memory while it runs, and in the file env API_SERVER_USERS names, if
+// any, so the ids it gave out stay known across runs; every request is logged to stdout.
 // Port: first argument, else env API_SERVER_PORT, else 8085.
 using System;
 using System.Collections.Generic;
@@ -24,12 +25,14 @@ static class Program
     static readonly Dictionary<int, string> Emails = new Dictionary<int, string>();
     static readonly Dictionary<int, SortedSet<int>> Progress = new Dictionary<int, SortedSet<int>>();
     static int nextId = 1;
+    static readonly string UsersFile = Environment.GetEnvironmentVariable("API_SERVER_USERS");
 
     static int Main(string[] args)
     {
         string portText = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("API_SERVER_PORT");
         int port = 8085;
         if (!string.IsNullOrEmpty(portText) && !int.TryParse(portText, out port)) { Console.Error.WriteLine("bad port: " + portText); return 2; }
+        LoadUsers();
         var listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
         Log("API stand-in listening on http://127.0.0.1:" + port + "/");
@@ -38,6 +41,27 @@ static class Program
             TcpClient client = listener.AcceptTcpClient();
             Task.Run(() => Serve(client));
         }
+    }
+
+    // One line a user: id, e-mail and the finished case numbers, tab-separated.
+    static void LoadUsers()
+    {
+        if (string.IsNullOrEmpty(UsersFile) || !File.Exists(UsersFile)) return;
+        foreach (string line in File.ReadAllLines(UsersFile))
+        {
+            string[] p = line.Split('\t');
+            if (p.Length < 2 || !int.TryParse(p[0], out int id)) continue;
+            Emails[id] = p[1];
+            Progress[id] = new SortedSet<int>(System.Linq.Enumerable.Select(p.Length > 2 ? p[2].Split(',', StringSplitOptions.RemoveEmptyEntries) : new string[0], int.Parse));
+            nextId = Math.Max(nextId, id + 1);
+        }
+        Log("loaded " + Emails.Count + " users from " + UsersFile);
+    }
+
+    static void SaveUsers()
+    {
+        if (string.IsNullOrEmpty(UsersFile)) return;
+        File.WriteAllLines(UsersFile, System.Linq.Enumerable.Select(Emails, kv => kv.Key + "\t" + kv.Value + "\t" + string.Join(",", Progress[kv.Key])));
     }
 
     static void Log(string line) => Console.WriteLine(DateTime.UtcNow.ToString("HH:mm:ss.fff", CultureInfo.InvariantCulture) + " " + line);
@@ -68,7 +92,11 @@ static class Program
                 var form = ParseForm(Encoding.UTF8.GetString(body), type ?? "");
                 string method = req[0].ToUpperInvariant(), target = req[1];
                 int status; string answer;
-                lock (Gate) (status, answer) = Handle(method, PathOf(target), form);
+                lock (Gate)
+                {
+                    (status, answer) = Handle(method, PathOf(target), form);
+                    if (status == 200 && method == "POST") SaveUsers();
+                }
                 string shown = string.Join(", ", System.Linq.Enumerable.Select(form, kv => kv.Key + "=" + kv.Value));
                 Log(method + " " + target + (shown.Length > 0 ? " {" + shown + "}" : "") + " -> " + status + " " + answer);
                 Reply(s, status, answer);

@@ -1,5 +1,6 @@
 // The player's scene-building helpers: what a scene file would hold, made in code.
 using System;
+using MIVEFEN.F260.i18n;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -36,6 +37,14 @@ namespace GamePlayer
         {
             var t = Make<Text>(name, parent);
             t.text = text;
+            return t;
+        }
+
+        /// <summary>A text whose string is the key's in the current language.</summary>
+        public static LocalizedText LocalLabel(string name, Component parent, string key)
+        {
+            var t = Make<LocalizedText>(name, parent);
+            t.key = key;
             return t;
         }
 

@@ -35,6 +35,7 @@ namespace GamePlayer
                 else if (lines.IsCompleted) break;
                 else session.Run(1f / 30f);
             }
+            Host.Broadcast("OnApplicationQuit", null);
             PlayerPrefs.Save();
             return 0;
         }

@@ -26,7 +26,7 @@ namespace GamePlayer
                 int page = i;
                 var tab = Kit.Press(names[i], bar, () => bar.ShowLabPage(page)).gameObject.AddComponent<LabPageChange>();
                 tab.page = (ELabPage)i;
-                tab.pageName = Kit.Label("Label", tab, names[i]);
+                tab.pageName = Kit.LocalLabel("Label", tab, "tab_" + names[i].ToLowerInvariant());
                 var listener = tab.gameObject.AddComponent<SimpleToastListener>();
                 listener.idType = SimpleToastListener.IdType.Prefix;
                 listener.interestingToasts = toasts[i].ToList();

@@ -97,7 +97,7 @@ namespace GamePlayer
             {
                 var tab = Kit.Press(tabs[i], lab, () => { if (i == 4) lab.ShowMap(); else lab.ShowLabPage(i); }).gameObject.AddComponent<LabPageChange>();
                 tab.page = pages[i];
-                tab.pageName = Kit.Label("Label", tab, tabs[i]);
+                tab.pageName = Kit.LocalLabel("Label", tab, "tab_" + tabs[i].ToLowerInvariant());
                 return tab;
             });
             Kit.Press("Tablet", lab, lab.ShowTablet);

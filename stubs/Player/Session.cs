@@ -66,10 +66,13 @@ namespace GamePlayer
                         Drag(Find(args[0]), target.transform.position, target);
                         break;
                     case "scratch": Scratch(new Vector2(Number(args[0]), Number(args[1])), new Vector2(Number(args[2]), Number(args[3]))); break;
+                    case "press": Find(args[0]).GetComponent<Button>().onClick.Invoke(); break;
                     case "back":
                         Input.PressKey(KeyCode.Escape);
                         Run(FrameTime);
                         break;
+                    case "pause": Host.Broadcast("OnApplicationPause", true); break;
+                    case "resume": Host.Broadcast("OnApplicationPause", false); break;
                     case "gate": ParentalGateBinding.Answer(rest); break;
                     case "wait": Run(Number(args[0])); break;
                     case "quit": return false;
@@ -90,7 +93,8 @@ namespace GamePlayer
 
         static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-        /// <summary>Every active object of each loaded scene by its path, with what it shows.</summary>
+        /// <summary>Every active object of each loaded scene by its path, with what it shows: texts,
+        /// input, sprite and fill, a colour that is not white, and a Renderer that is off.</summary>
         public void Show()
         {
             for (int i = 0; i < SceneManager.sceneCount; i++)
@@ -112,6 +116,10 @@ namespace GamePlayer
             var image = t.GetComponent<Image>();
             if (image != null && image.enabled && image.sprite != null) parts.Add("sprite=" + image.sprite.name);
             if (image != null && image.enabled && image.fillAmount < 1f) parts.Add("fill=" + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
+            var graphic = t.GetComponent<Graphic>();
+            if (graphic != null && graphic.color != Color.white) parts.Add("color=" + graphic.color);
+            var renderer = t.GetComponent<Renderer>();
+            if (renderer != null && !renderer.enabled) parts.Add("renderer=off");
             output.WriteLine(parts.Count == 0 ? path : path + "  " + string.Join(" ", parts));
             foreach (Transform c in t) Show(c, path);
         }

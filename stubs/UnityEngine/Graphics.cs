@@ -84,7 +84,13 @@ namespace UnityEngine
         public bool mute;
         /// <summary>Host API: how many times the sound was started, as a listener would hear.</summary>
         [NonSerialized] public int timesPlayed;
-        public void Play() { timesPlayed++; }
+
+        /// <summary>Counts the start, and prints a line naming the source unless it is muted.</summary>
+        public void Play()
+        {
+            timesPlayed++;
+            if (!mute) Debug.Log("[Audio] plays " + name);
+        }
     }
 
     public struct LayerMask

@@ -166,16 +166,16 @@ namespace Game.Tests
                 Play.Wait(2);
                 Play.Do("call MainUI/Map/House/sc_01_TM ShowLocations");
                 Play.Wait(3);
-                Host.Broadcast("OnApplicationPause", true);
+                Play.Do("pause");
                 Assert.Empty(NotificationsAndroid.scheduledNotifications);
-                Host.Broadcast("OnApplicationPause", false);
+                Play.Do("resume");
                 Play.Do("call LabUI/BottomBar ShowLabPage 2", "call LabUI/LabMenu/AnalyzeListPage/ItemsView/Slot0/AnalyzeItem(Clone) OnClick");
                 Play.Wait(2);
-                Host.Broadcast("OnApplicationPause", true);
+                Play.Do("pause");
                 var n = Assert.Single(NotificationsAndroid.scheduledNotifications);
                 Assert.InRange(n.timeToFire, DateTime.Now.AddSeconds(5), DateTime.Now.AddSeconds(10));
                 Assert.Equal(Locale("en", "notif_content"), n.content);
-                Host.Broadcast("OnApplicationPause", false);
+                Play.Do("resume");
                 Assert.Empty(NotificationsAndroid.scheduledNotifications);
                 Assert.Empty(Host.Exceptions);
             });
@@ -319,9 +319,10 @@ namespace Game.Tests
                 PlayerPrefs.SetInt("scenario.sc_01_TM.progress", 6);
                 Play.Wait(2);
                 var audio = AudioManager.instance;
-                Play.Do("call " + PC + " ShowSettingsPopup", "call " + P + "Settings/SoundOff Click");
-                Assert.Equal(1, audio.buttonClickSource.timesPlayed);
-                Play.Do("call " + P + "Settings Sound false");
+                Play.Do("call " + PC + " ShowSettingsPopup", "press " + P + "Settings/SoundOff", "wait 1", "press " + P + "Settings/SoundOff");
+                // The first press is heard; the second, with the sound off, is not.
+                Assert.Equal(2, audio.buttonClickSource.timesPlayed);
+                Assert.Single(Regex.Matches(log.ToString(), "plays ButtonClick"));
                 Assert.True(audio.buttonClickSource.mute && audio.hoObjectFoundSource.mute && !audio.bgSource.mute);
                 Play.Do("call " + P + "Settings Sound true", "call " + P + "Settings Music false");
                 Assert.True(audio.bgSource.mute && !audio.buttonClickSource.mute);
