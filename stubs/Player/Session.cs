@@ -66,7 +66,7 @@ namespace GamePlayer
                         Drag(Find(args[0]), target.transform.position, target);
                         break;
                     case "scratch": Scratch(new Vector2(Number(args[0]), Number(args[1])), new Vector2(Number(args[2]), Number(args[3]))); break;
-                    case "press": Find(args[0]).GetComponent<Button>().onClick.Invoke(); break;
+                    case "press": Press(args[0]); break;
                     case "back":
                         Input.PressKey(KeyCode.Escape);
                         Run(FrameTime);
@@ -180,6 +180,14 @@ namespace GamePlayer
                 return;
             }
             throw new ArgumentException("no public method " + method + " on " + path);
+        }
+
+        /// <summary>Clicks the Button at path through its onClick, as a finger on it would.</summary>
+        static void Press(string path)
+        {
+            var button = Find(path).GetComponent<Button>();
+            if (button == null) throw new ArgumentException("no button at " + path);
+            button.onClick.Invoke();
         }
 
         static bool Convert(string arg, Type type, out object value)
