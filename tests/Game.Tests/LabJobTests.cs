@@ -111,9 +111,13 @@ namespace Game.Tests
             Isolated.Run(() =>
             {
                 Start(7, Saved);
-                ScenarioItemsManager.Add("sc_01_TM", SCItemBuilder.BuildFor("blanket_thread", 2, 10)); // a cost: the data's are 0
-                Player.AddStars(2);
                 ToLab();
+                // Without the star it costs, the analysis sends the player back to the rooms.
+                Play.Do("call LabUI/BottomBar ShowLabPage 2", "call " + Cell + " OnClick");
+                Play.Wait(1);
+                Play.Do("call " + P + "NotEnoughStars TakeAction");
+                Assert.True(On(Lab + "LocationListPage") && AnalyzeItemHelper.GetAnalyzedItem().id == null);
+                Player.AddStars(1);
                 Play.Do("call LabUI/BottomBar ShowLabPage 2", "call " + Cell + " OnClick");
                 Play.Wait(1);
                 Assert.Equal(0, Player.stars);
@@ -153,6 +157,7 @@ namespace Game.Tests
             {
                 Start(7);
                 ScenarioItemsManager.Add("sc_01_TM", SCItemBuilder.BuildFor("teddy_button", 0, 0).Examine());
+                Player.AddStars(1);
                 ToLab();
                 Play.Do("call LabUI/BottomBar ShowLabPage 1");
                 const string E = Lab + "EvidencePage";
@@ -176,9 +181,8 @@ namespace Game.Tests
             {
                 Start(9);
                 Suspects();
-                Player.AddStars(2);
+                Player.AddStars(1);
                 ToLab();
-                InterrogateLabPage.SetCharacter(SCCharacterList.GetCharacter("sc_01_TM", "burek").SetCost(2)); // the data's cost is 0
                 Play.Do("call LabUI/BottomBar ShowLabPage 3", "call " + Suspect + "1 OnClick");
                 Play.Wait(1);
                 Assert.Equal(0, Player.stars);

@@ -163,6 +163,7 @@ namespace Game.Tests
                 Play.Boot("_GameLoaderScene");
                 Settings.playerName = "Tester";
                 PlayerPrefs.SetInt("scenario.sc_01_TM.progress", 7);   // adds blanket_thread, 10 s to analyse
+                Player.AddStars(1);
                 Play.Wait(2);
                 Play.Do("call MainUI/Map/House/sc_01_TM ShowLocations");
                 Play.Wait(3);
