@@ -187,7 +187,8 @@ namespace GamePlayer
         {
             var button = Find(path).GetComponent<Button>();
             if (button == null) throw new ArgumentException("no button at " + path);
-            button.onClick.Invoke();
+            // As in Unity, a button that is not interactable does not fire onClick.
+            if (button.interactable) button.onClick.Invoke();
         }
 
         static bool Convert(string arg, Type type, out object value)

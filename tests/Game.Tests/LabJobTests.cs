@@ -40,8 +40,8 @@ namespace Game.Tests
         /// <summary>The suspects the case's add_character steps add, for starts past them.</summary>
         static void Suspects()
         {
-            foreach (var c in new[] { "krzys|Krzyś|sc01_krzys|1|0|0|0|krzys", "burek|Burek|sc01_burek|0|0|0|0|burek" })
-                SCCharacterList.AddIfNotPresent("sc_01_TM", SCCharacter.Deserialize(c));
+            foreach (var line in Resources.Load<TextAsset>("Scenario/sc_01_TM").text.Split('\n').Where(l => l.StartsWith("add_character")))
+                SCCharacterList.AddIfNotPresent("sc_01_TM", SCCharacter.Deserialize(line.Split('\t')[1].Trim()));
         }
 
         [Fact]
@@ -181,9 +181,12 @@ namespace Game.Tests
             {
                 Start(9);
                 Suspects();
-                Player.AddStars(1);
+                Player.AddStars(2);
                 ToLab();
-                Play.Do("call LabUI/BottomBar ShowLabPage 3", "call " + Suspect + "1 OnClick");
+                Play.Do("call LabUI/BottomBar ShowLabPage 3", "call " + Suspect + "2 OnClick");   // Krzyś, out of turn
+                Play.Wait(1);
+                Assert.True(Player.stars == 1 && ScenarioController.GetCurrentAction().param1 == "burek");
+                Play.Do("call " + D + " Skip", "call " + Suspect + "1 OnClick");
                 Play.Wait(1);
                 Assert.Equal(0, Player.stars);
                 Assert.Equal("Burek, did you take the teddy?", Text(D + "/Line"));
@@ -191,6 +194,8 @@ namespace Game.Tests
                 Play.Wait(1);
                 var next = ScenarioController.GetCurrentAction();
                 Assert.True(next.type == SCAction.Type.Interrogate && next.param1 == "krzys" && On(Lab + "SuspectsPage"));
+                Play.Do("call " + Suspect + "2 OnClick", "wait 1", "call " + D + " Skip");      // his own step: free
+                Assert.True(Player.stars == 0 && ScenarioController.GetCurrentAction().type == SCAction.Type.IndicateCulprit);
                 Play.Do("call " + Suspect + "1 InterrogateAgainClick");
                 Play.Wait(1);
                 Assert.True(Text(D + "/Line") == "Burek, did you take the teddy?" && Player.stars == 0);

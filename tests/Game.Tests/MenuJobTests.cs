@@ -77,6 +77,8 @@ namespace Game.Tests
 
                 Play.Do("tap MainUI/Map/House/sc_01_TM", "tap MainUI/Map/Park/sc_03_LO");
                 Assert.True(Shows("MainUI/MainCanvas/AlreadyCleared") && Shows("MainUI/MainCanvas/PlayBoxes/sc_03_LO/Locked"));
+                Play.Do("press MainUI/MainCanvas/PlayBoxes/sc_03_LO/Play", "wait 3");   // a locked case's Play stays shut
+                Assert.True(Shows("MainUI/MainCanvas/PlayBoxes/sc_03_LO") && !UnityEngine.SceneManagement.SceneManager.GetSceneByName("LabUI").isLoaded);
                 Play.Do("back", "tap MainUI/Map/School/sc_02_DS");
                 Assert.Equal(ScenarioController.GetScenarioName("sc_02_DS"), Text("MainUI/MainCanvas/PlayBoxes/sc_02_DS/CaseName"));
                 Assert.False(Shows("MainUI/MainCanvas/PlayBoxes/sc_02_DS/Locked"));
