@@ -41,7 +41,7 @@ namespace Game.Tests
         static void Suspects()
         {
             foreach (var line in Resources.Load<TextAsset>("Scenario/sc_01_TM").text.Split('\n').Where(l => l.StartsWith("add_character")))
-                SCCharacterList.AddIfNotPresent("sc_01_TM", SCCharacter.Deserialize(line.Split('\t')[1].Trim()));
+                SCCharacterList.AddIfNotPresent("sc_01_TM", SCCharacter.Deserialize(new SCAction(line.Trim()).param1));
         }
 
         [Fact]
