@@ -33,7 +33,13 @@ public class AudioManager : MonoBehaviour, IRefreshable
     /// </summary>
     void Awake()
     {
-        // Kept across scene loads; each new instance replaces the static reference.
+        // Kept across scene loads; a copy from the same scene loaded again removes itself, so the
+        // music plays once.
+        if (instance != null && instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         DontDestroyOnLoad(this);
         instance = this;
         Refresh();

@@ -76,8 +76,9 @@ public class DailyRewardChecker : MonoBehaviour
         var now = DateTimeHelper.GetUtc();
         var prev = lastRewardDate;
 
-        // First run: store today and give nothing, so the first reward can only come a day later.
-        if (prev == default(DateTime))
+        // First run, or a login two days or more after the stored midnight: store today and give
+        // nothing, so the next reward can only come a day later.
+        if (prev == default(DateTime) || prev.AddDays(2) <= now)
         {
             prev = now;
             lastRewardDate = now;
@@ -91,7 +92,7 @@ public class DailyRewardChecker : MonoBehaviour
 
         // Only a login between one and two days after the stored midnight pays out. Example:
         // stored midnight of day 10, a login on day 11 pays, and a login on day 12 or later pays
-        // nothing and keeps the old date.
+        // nothing and stores its own day (above).
         if (prev.AddDays(1) <= now && prev.AddDays(2) > now)
         {
             // The index is read before the increment so that the returned index and rewards belong

@@ -74,8 +74,8 @@ public static class ExpMapper
                 return (i - 1) + (float)(exp - prevExp) / (expToLevelMap[i] - prevExp);
             }
         }
-        // At or past the last threshold the result is the entry count, 51, not 50.
-        return expToLevelMap.Count;
+        // At or past the last threshold the result is the last level, 50.
+        return expToLevelMap.Count - 1;
     }
 
     /// <summary>

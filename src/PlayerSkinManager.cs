@@ -124,12 +124,14 @@ public class PlayerSkinManager
         return ownedSkinIds.Contains(skinId);
     }
 
-    /// <summary>
-    /// Unlike the other members, this does not load first, so it saves whatever the set holds at
-    /// that moment.
-    /// </summary>
     public void AwardSkin(int id)
     {
+        // Loads first, so the save keeps the skins and avatar already stored.
+        if (!loaded)
+        {
+            Load();
+        }
+
         Debug.Log("Awarding skin " + id);
         ownedSkinIds.Add(id);
         Save();
@@ -196,6 +198,10 @@ public class PlayerSkinManager
     }
 
     public bool isCurrent( int skinId ) {
+        if (!loaded) {
+            Load();
+        }
+
         return avatarId == skinId;
     }
 }

@@ -68,13 +68,17 @@ public class PopupController : MonoBehaviour
     {
         AsyncOperation asyncOperation = null;
         // Guards against loading PopupScene a second time, which would make a second controller
-        // replace the instance.
+        // replace the instance; a load still under way is handed to later callers too.
         if (!CheckSceneLoaded())
         {
-            asyncOperation = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("PopupScene", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            if (loading == null || loading.isDone)
+                loading = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("PopupScene", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            asyncOperation = loading;
         }
         return asyncOperation;
     }
+
+    private static AsyncOperation loading;
 
     private static bool CheckSceneLoaded()
     {
@@ -507,6 +511,10 @@ public class PopupController : MonoBehaviour
 		while (!_lab.isLoaded && !_map.isLoaded)
 		{
 			yield return null;
+			// A scene that was not loaded when asked for gives a handle that never turns loaded,
+			// so both are asked for again.
+			_lab = UnityEngine.SceneManagement.SceneManager.GetSceneByName("LabUI");
+			_map = UnityEngine.SceneManagement.SceneManager.GetSceneByName("MainUI");
 		}
         if (!CheckSceneLoaded())
             yield return PopupController.Load();

@@ -18,6 +18,8 @@ public class SimpleToastListener: MonoBehaviour, IToastListener
     {
         ToastManager.RegisterListener(this);
         indicator.SetActive(false);
+        // Toasts dropped while disabled were never reported here, so the set is built anew.
+        activeToasts.Clear();
 
         foreach (var toast in ToastManager.GetActiveToasts()) { CheckToast(toast); }
     }

@@ -35,10 +35,11 @@ public static class SimpleWWWClient {
 	{
 		WWW www = new WWW(url);
 		yield return www;
-		// On error the callback is never invoked. Callers of the string overloads get no failure
-		// signal.
+		// On error the callback is never invoked. Callers of the string overloads learn of the
+		// failure through onError.
 		if (!string.IsNullOrEmpty(www.error)) {
 			Debug.LogError("WWW error when calling " + url + ": " + www.error);
+			HandleError(www);
 		} else {
 			callback(www.text);
 		}
@@ -50,6 +51,7 @@ public static class SimpleWWWClient {
 		yield return www;
 		if (!string.IsNullOrEmpty(www.error)) {
 			Debug.LogError("WWW error when calling " + url + " with data: " + data + ": " + www.error);
+			HandleError(www);
 		} else {
 			callback(www.text);
 		}

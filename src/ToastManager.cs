@@ -46,9 +46,8 @@ public sealed class ToastManager: MonoBehaviour
         if (raisedToasts == null) { raisedToasts = new List<Toast>(); }
         if (scheduledToasts == null) { scheduledToasts = new List<Toast>(); }
         var toast = new Toast(id, date);
-        if (scheduledToasts.Contains(toast)) {
-            scheduledToasts.Remove(toast);
-        }
+        // An earlier schedule of the same id is replaced, whatever its date.
+        scheduledToasts.RemoveAll(t => t.id == toast.id);
 
         scheduledToasts.Add(toast);
     }
@@ -82,8 +81,9 @@ public sealed class ToastManager: MonoBehaviour
             }
         }
 
-        // remove them
-        raisedToasts.RemoveAll(t => condition(t, 0));
+        // remove them; RemoveAll tests each toast once, in order, so the index matches
+        var index = 0;
+        raisedToasts.RemoveAll(t => condition(t, index++));
     }
 
     public static void DeregisterListener(IToastListener listener)
@@ -118,9 +118,7 @@ public sealed class ToastManager: MonoBehaviour
             foreach (var toast in scheduledToasts.Where(toast => toast.raiseDate < DateTimeHelper.GetUtc()).ToList()) {
                 // raise toast
                 scheduledToasts.Remove(toast);
-                if (raisedToasts.Contains(toast)) {
-                    raisedToasts.Remove(toast);
-                }
+                raisedToasts.RemoveAll(t => t.id == toast.id);
                 raisedToasts.Add(toast);
 
                 if (listeners != null) {

@@ -156,12 +156,12 @@ namespace GamePlayer
             loader.loader = LoadingBar("LoadingView");
             loader.loader.gameObject.SetActive(false);
             loader.eventSystem = Kit.Make<EventSystem>("EventSystem");
-            if (AnalyticsManager.instance != null) return;
-            var analytics = Kit.Make<AnalyticsManager>("AnalyticsManager");
-            analytics.ga = analytics.gameObject.AddComponent<GoogleAnalyticsV4>();
             var audio = Kit.Make<AudioManager>("AudioManager");
             foreach (var f in typeof(AudioManager).GetFields().Where(f => f.FieldType == typeof(AudioSource)))
                 f.SetValue(audio, Kit.Make<AudioSource>(f.Name, audio));
+            if (AnalyticsManager.instance != null) return;
+            var analytics = Kit.Make<AnalyticsManager>("AnalyticsManager");
+            analytics.ga = analytics.gameObject.AddComponent<GoogleAnalyticsV4>();
         }
     }
 }

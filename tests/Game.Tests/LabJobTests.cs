@@ -147,6 +147,23 @@ namespace Game.Tests
                 Assert.Equal(1, Achievements.GetCurrentAchievement(Achievement.Type.InvestigatedItems).currentValue);
                 Assert.Empty(Host.Exceptions);
             });
+            Isolated.Run(() =>
+            {
+                // An analysis that ends while a room is played is announced over the lab after it.
+                Start(7);
+                LocationList.locations["pokoj_krzysia"].Unlock();
+                ToLab();
+                Player.AddStars(1);
+                Play.Do("call LabUI/BottomBar ShowLabPage 2", "call " + Cell + " OnClick", "wait 1", "call " + P + "AnalysisStarted Close",
+                    "call LabUI/BottomBar ShowLabPage 0", "call " + Lab + "LocationListPage/Location0 ButtonClick", "call " + Lab + "LocationListPage/Location0 ButtonClick", "wait 0.2", "call " + P + "HOPlay ClickHandler");
+                Play.Wait(11);
+                const string R = "pokoj_krzysia/HOGameView";
+                while (HOGame.running)
+                    Play.Do("call " + R + "/Background/Items/" + Play.Find<Transform>(R + "/Background/Items").Cast<Transform>()
+                        .First(t => t.gameObject.activeSelf && t.GetComponent<Image>().raycastTarget).name + " ClickHandler");
+                Play.Do("call " + R + "/Results OnClick", "call " + R + "/Results OnClick", "call " + R + "/Results OnClick", "wait 3");
+                Assert.True(On("LabUI/LabMenu") && On(P + "AnalysisReady"));
+            });
             File.Delete(Saved);
         }
 
@@ -300,6 +317,13 @@ namespace Game.Tests
                 ToastManager.Drop("hidden_objects.pokoj_krzysia");
                 Assert.False(room.activeSelf);
                 Assert.True(analyze.activeSelf);
+                var tab = Play.Find<SimpleToastListener>("LabUI/BottomBar/Analyze");
+                tab.enabled = false;                                    // a toast dropped while the tab is off
+                ToastManager.Drop("investigate.teddy_button");
+                tab.enabled = true;
+                ToastManager.Raise("investigate.teddy_button");
+                ToastManager.Drop("investigate.teddy_button");
+                Assert.False(analyze.activeSelf);
                 Assert.Empty(Host.Exceptions);
             });
         }

@@ -188,6 +188,9 @@ namespace Game.Tests
                 Play.Do("call " + P + "SkinsShop/Tiles/Skin20 SelectClickHandler");
                 Assert.Equal(skins.GetSkin(20).sprite, Play.Find<Image>("MainUI/MainCanvas/Avatar").sprite);
                 Assert.True(Shows(P + "SkinsShop/Tiles/Skin20/Worn") && !Shows(P + "SkinsShop/Tiles/Skin9/Worn"));
+                new PlayerSkinManager().AwardSkin(5);                    // after a restart, an award comes first
+                var restarted = new PlayerSkinManager();
+                Assert.True(restarted.isCurrent(20) && restarted.IsSkinOwned(9) && restarted.IsSkinOwned(20));
                 Assert.Empty(Host.Exceptions);
             });
         }
@@ -310,6 +313,13 @@ namespace Game.Tests
                 Play.Do("call " + P + "Settings ChangeName", "wait 0.1", "type " + P + "StartSetupPopup/EmailField " + mail, "call " + P + "StartSetupPopup SaveAndClose");
                 Play.Until(() => Regex.Matches(log.ToString(), "save email response").Count == 2);
                 Assert.Equal("{\"id\":" + Settings.userId + "}", ServerAnswer(mail));
+
+                WWW failed = null;                                       // a user the server does not know
+                SimpleWWWClient.onError += w => failed = w;
+                Settings.userId = 999999;
+                Play.Do("wait 10", "call " + P + "Settings ChangeName", "wait 0.1", "type " + P + "StartSetupPopup/EmailField " + Mail(), "call " + P + "StartSetupPopup SaveAndClose");
+                Play.Until(() => failed != null);
+                Assert.StartsWith("404", failed.error);
                 Assert.Empty(Host.Exceptions);
             });
         }

@@ -147,6 +147,9 @@ namespace Game.Tests
                         Assert.NotEmpty(texts);
                         foreach (var t in texts) Assert.Equal(Locale(lang, t.key), t.text);
                     }
+                    LocalizedText.localeFile = "pl";                            // a new file name, then a refresh
+                    LocalizedText.FireRefreshAll();
+                    foreach (var t in UnityEngine.Object.FindObjectsOfType<LocalizedText>()) Assert.Equal(Locale("pl", t.key), t.text);
                     Assert.Empty(Host.Exceptions);
                 }
                 finally { CultureInfo.CurrentUICulture = culture; }
@@ -289,8 +292,10 @@ namespace Game.Tests
                 Play.Wait(2);
                 Play.Do("call MainUI/Map/House/sc_01_TM ShowLocations");
                 Play.Wait(3);
+                PopupController.ShowSettingsPopup();                    // asked for in the frame the tablet is
                 Play.Do("call LabUI/BottomBar ShowTablet");
                 Play.Wait(1);
+                Assert.True(Shown(P + "Settings") && UnityEngine.Object.FindObjectsOfType<PopupController>().Length == 1);
                 const string T = P + "Tablet/";
                 Assert.Equal("#1 " + ScenarioController.GetScenarioName("sc_01_TM"), Play.Find<Text>(T + "CaseName").text);
                 Assert.Equal(Locale("en", "top_location_House"), Play.Find<Text>(T + "Building").text);
@@ -369,6 +374,8 @@ namespace Game.Tests
             {
                 Play.Boot("__ScenarioSelector");
                 const string D = "__ScenarioSelector/DebugGameLoader";
+                Play.Do("call " + D + " LoadDebug", "wait 1");           // the selector again: its music once
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<AudioManager>());
                 Play.Do("type " + D + "/SelectorButtons/ScenarioNumber 2", "call " + D + " UnlokGivenScenario " + D + "/SelectorButtons/ScenarioNumber");
                 Play.Do("call " + D + " PlayHO pokoj_krzysia");
                 Play.Wait(2);

@@ -295,7 +295,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ALoginTwoDaysOrMoreAfterTheLastRewardPaysNothing()
+        public void ALoginTwoDaysOrMoreAfterTheLastRewardPaysNothingAndTheDayAfterItPaysTheNext()
         {
             Isolated.Run(() =>
             {
@@ -306,6 +306,8 @@ namespace Game.Tests
                 Assert.Equal(0, DailyRewardChecker.CheckReward().first);
                 Clock.At(Clock.Day.AddDays(3).AddMinutes(1));            // day 2 was skipped
                 Assert.Equal(-1, DailyRewardChecker.CheckReward().first);
+                Clock.At(Clock.Day.AddDays(4).AddMinutes(1));
+                Assert.Equal(1, DailyRewardChecker.CheckReward().first);
             });
         }
     }

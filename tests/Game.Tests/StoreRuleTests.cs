@@ -245,5 +245,24 @@ namespace Game.Tests
                 Assert.Equal((1, 1, 0), (a.backs, b.backs, c.backs));
             });
         }
+
+        // ---- timer ----
+
+        [Fact]
+        public void ATimerCallbackMayScheduleAgainOrRemoveItsOwnId()
+        {
+            Isolated.Run(() =>
+            {
+                var timer = MIVEFEN.F260.Utils.Timer.Get();
+                int once = 0, ticks = 0, other = 0;
+                Action again = null;
+                again = () => { if (++once < 3) timer.Schedule("again", 1f, again); };
+                timer.Schedule("again", 1f, again);
+                timer.ScheduleRepeating("tick", 1f, () => { if (++ticks == 2) timer.Remove("tick"); });
+                timer.ScheduleRepeating("other", 1f, () => other++);
+                Host.Run(5.5f, 0.1f);
+                Assert.Equal((3, 2, 5), (once, ticks, other));
+            });
+        }
     }
 }

@@ -56,6 +56,8 @@ namespace MIVEFEN.F260.Dialog
         {
             string dialogPath = "Dialog/" + resFileName;
             TextAsset input = Resources.Load<TextAsset>(dialogPath);
+            if (input == null)
+                throw new MIVEFEN.F260.Exceptions.DataNotFoundException("dialog " + dialogPath + " not found");
 
             Debug.Log(resFileName);
 

@@ -25,7 +25,7 @@ namespace MIVEFEN.F260.Utils
         /// Several entries may share an id; Reset and Remove act on all of them.
         /// </summary>
         private List<ActionDef> definedActions = new List<ActionDef>();
-        private HashSet<string> actionsToRemove = new HashSet<string>();
+        private HashSet<ActionDef> actionsToRemove = new HashSet<ActionDef>();
 
         public static Timer Get()
         {
@@ -100,29 +100,30 @@ namespace MIVEFEN.F260.Utils
         {
             for(var i = 0; i < definedActions.Count; i++)
             {
-                if(definedActions[i].fireTime <= Time.time)
+                // Held apart from the list, which the callback may change through Remove.
+                var def = definedActions[i];
+                if(def.fireTime <= Time.time)
                 {
-                    definedActions[i].action();
-                    if (definedActions[i].repeat)
+                    def.action();
+                    if (def.repeat)
                     {
                         // The next fire is counted from the frame that fired, not from the planned
                         // time, so repeating entries drift later by frame delays.
-                        definedActions[i].fireTime = Time.time + definedActions[i].interval;
+                        def.fireTime = Time.time + def.interval;
                     }
                     else
                     {
                         // Removal is put off until after the loop so indexes stay valid while
                         // iterating.
-                        actionsToRemove.Add(definedActions[i].id);
+                        actionsToRemove.Add(def);
                     }
                 }
             }
 
             if(actionsToRemove.Count > 0)
             {
-                // Removes by id, so repeating entries sharing an id with a fired one-shot are
-                // removed too.
-                definedActions.RemoveAll(a => actionsToRemove.Contains(a.id));
+                // Removes the fired entries only, so entries sharing their id stay.
+                definedActions.RemoveAll(a => actionsToRemove.Contains(a));
                 actionsToRemove.Clear();
             }
         }

@@ -70,7 +70,7 @@ namespace MIVEFEN.F260.i18n
 
         public static string GetKey(string key)
         {
-            if (!initialized)
+            if (!initialized || localeChanged)
                 ReadLocale();
             // An unknown key returns an empty string rather than throwing.
             if (localization.ContainsKey(key))
@@ -111,9 +111,8 @@ namespace MIVEFEN.F260.i18n
 
         public void ForceRefresh()
         {
-            // Reads the table only once per session; later changes to the file name need a direct
-            // ReadLocale call.
-            if (!initialized)
+            // Reads the table once per session, and again after the file name changes.
+            if (!initialized || localeChanged)
                 ReadLocale();
             text = localizedText;
             SetAllDirty();
@@ -190,6 +189,7 @@ namespace MIVEFEN.F260.i18n
                 }
             }
             initialized = true;
+            localeChanged = false;
         }
 
         public string localizedText
@@ -197,7 +197,7 @@ namespace MIVEFEN.F260.i18n
 
             get
             {
-                if (!initialized) ReadLocale();
+                if (!initialized || localeChanged) ReadLocale();
                 if (!string.IsNullOrEmpty(key) && localization.ContainsKey(key))
                 {
                     return localization[key];
