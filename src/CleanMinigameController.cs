@@ -142,11 +142,11 @@ public sealed class CleanMinigameController : MonoBehaviour {
                     // would fail otherwise.
                     x = (int)Mathf.Clamp(x, alphaTexture.width * 0.5f, hitTexture.width - alphaTexture.width * 0.5f);
                     var y = (int)(hit.textureCoord.y * hitTexture.height);
-                    y = (int)Mathf.Clamp(y, alphaTexture.height * 0.5f, hitTexture.height - alphaTexture.width * 0.5f);
+                    y = (int)Mathf.Clamp(y, alphaTexture.height * 0.5f, hitTexture.height - alphaTexture.height * 0.5f);
 
                     paintColorsTemp = hitTexture.GetPixels(
                         (int)(x - alphaTexture.width * 0.5f),
-                        (int)(y - alphaTexture.width * 0.5f),
+                        (int)(y - alphaTexture.height * 0.5f),
                         alphaTexture.width,
                         alphaTexture.height
                         );
@@ -157,7 +157,7 @@ public sealed class CleanMinigameController : MonoBehaviour {
                     }
                     hitTexture.SetPixels(
                         (int)(x - alphaTexture.width * 0.5f),
-                        (int)(y - alphaTexture.width * 0.5f),
+                        (int)(y - alphaTexture.height * 0.5f),
                         alphaTexture.width,
                         alphaTexture.height,
                         paintColorsTemp);

@@ -91,11 +91,11 @@ public class DebugGameLoader : MonoBehaviour {
 		}
 
 		// The first starter is used when it is tagged DEBUG. Otherwise the second one found is
-		// used.
+		// used, or the first when it is the only one.
 		if(dgs[0].gameObject != null && dgs[0].gameObject.tag == "DEBUG") {
 			dgs[0].gameObject.SetActive(true);
 		} else {
-			dgs[1].gameObject.SetActive(true);
+			dgs[Mathf.Min(1, dgs.Length - 1)].gameObject.SetActive(true);
 		}
 	}
 

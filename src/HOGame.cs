@@ -68,7 +68,8 @@ public static class HOGame {
 	}
 	
 	/// <summary>
-	/// Both timers are removed so DropComboLevel and FullComboEnd cannot fire after the game ends.
+	/// Both timers are removed so DropComboLevel and FullComboEnd cannot fire after the game ends;
+	/// the views are forgotten with the scene that holds them.
 	/// </summary>
 	private static void EndGame() {
 		_running = false;
@@ -78,6 +79,7 @@ public static class HOGame {
 		
 		remainingItems.Clear();
 		foundItems.Clear();
+		allViews.Clear();
 		float duration = Time.time - gameStartTime;
 		var result = new HOResult(totalPoints, TimePenalty(duration), duration, rItIds);
 		ScenarioController.GameFinished(_location_id);

@@ -103,9 +103,9 @@ public class HOResultsView : MonoBehaviour, IHardwareBackable {
 		page2.SetActive(false);
 		page1.SetActive(true);
 		const int sss = 60;
-		// Minutes and seconds; seconds are rounded, so e.g. 59.6 s gives 0:60.
-		int s = Mathf.FloorToInt(result.time / sss);
-		int m = Mathf.RoundToInt(result.time - s * sss);
+		// Minutes and seconds of the rounded time, so e.g. 59.6 s gives 1:00.
+		int s = Mathf.RoundToInt(result.time) / sss;
+		int m = Mathf.RoundToInt(result.time) - s * sss;
 		timeText.text = string.Format("{0:#0}:{1:00}", s, m);
 		// Penalty can exceed the score, so the result is clamped to 0.
 		int points = Mathf.Max(0, result.score - result.penalty);

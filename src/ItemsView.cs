@@ -125,17 +125,17 @@ public class ItemsView : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, 
             {
                 allItems[i].gameObject.SetActive(false);
             }
-            // Arrows appear only when there are more items than slots.
-            if (allItems.Count <= itemSlots.Length)
-            {
-                leftArrow.SetActive(false);
-                rightArrow.SetActive(false);
-            }
-            else
-            {
-                leftArrow.SetActive(currentIndex != 0);
-                rightArrow.SetActive(currentIndex != allItems.Count - itemSlots.Length);
-            }
+        }
+        // Arrows appear only when there are more items than slots.
+        if (allItems.Count <= itemSlots.Length)
+        {
+            leftArrow.SetActive(false);
+            rightArrow.SetActive(false);
+        }
+        else
+        {
+            leftArrow.SetActive(currentIndex != 0);
+            rightArrow.SetActive(currentIndex != allItems.Count - itemSlots.Length);
         }
         if (noEvidence != null)
         {

@@ -283,7 +283,7 @@ public class MenuMapController : MonoBehaviour, IHardwareBackable
 
         // Coasting ends once speed decays to 1% of its release value; at 0.9 per frame that is
         // about 44 frames.
-        float easeEndSpeed = lastSpeed * 0.01f;
+        float easeEndSpeed = Mathf.Abs(lastSpeed) * 0.01f;
         while (!isZoomed && Mathf.Abs(lastSpeed) > easeEndSpeed)
         {
             Vector3 pos = transform.position;

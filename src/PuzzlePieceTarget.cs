@@ -11,6 +11,9 @@ public class PuzzlePieceTarget : MonoBehaviour, IDropHandler
     public void OnDrop(PointerEventData eventData)
     {
         var draggedPiece = PuzzleController.instance.GetDraggedPiece();
+        // A drop with no piece dragged, e.g. after the game ended, has nothing to place.
+        if (draggedPiece == null)
+            return;
 
         if (draggedPiece.id == id)
         {

@@ -103,14 +103,14 @@ public static class SCCharacterList
         }
         else
         {
-            // The cost update replaces the entry in memory without calling Save, so it lasts only
-            // until the next save.
+            // The cost update replaces the entry and is saved like an addition.
             SCCharacter prev = characterList[scenarioId].Where(ch => ch.id == character.id).First();
             characterList[scenarioId].Remove(prev);
             characterList[scenarioId].Add(
                 new SCCharacter(prev.id, prev.name, prev.interrogateDialogId, prev.isCulprit,
                 prev.interrogated, character.cost, prev.wronglyAccused, prev.imagePath)
             );
+            Save();
         }
     }
 

@@ -73,7 +73,7 @@ public static class ScenarioController
 		for (int i = 0; i < lines.Length; i++) {
 			string line = lines[i];
 			
-			line = comment_regex.Replace(line, string.Empty);
+			line = comment_regex.Replace(line, string.Empty).Replace("\r", string.Empty);
 			
 			if (string.IsNullOrEmpty(line)) continue;
 			
@@ -131,8 +131,9 @@ public static class ScenarioController
 			Step();
 		else if(index >= _scenario.Count)
 		{
-			// Past the end the scenario is finished: index resets and the next scenario is
-			// unlocked.
+			// Past the end the scenario is finished: its end is saved under its own id, then index
+			// resets and the next scenario is unlocked.
+			SaveProgress();
 			index = 0;
 			loadedScenarioId = null;
 			ScenarioListManager.UnlockNextScenario();
@@ -330,8 +331,10 @@ public static class ScenarioController
 	{
 		PopupController.ShowFamilyFriendlyPopup(action.param1);
 
-		// Clearing the id before Step means the following steps run without a current scenario id.
+		// Clearing the id before Step means the following steps run without a current scenario id;
+		// the step past the moral is saved under the scenario's own id first.
 		index++;
+		SaveProgress();
 		loadedScenarioId = string.Empty;
 		Step();
 		return true;
@@ -382,7 +385,7 @@ public static class ScenarioController
 	public static void Interrogated(SCCharacter ch)
 	{
 		// Only an interrogation of the expected character counts; others leave the step unchanged.
-		if (_scenario[index].type == SCAction.Type.Interrogate) {
+		if (index < _scenario.Count && _scenario[index].type == SCAction.Type.Interrogate) {
 			// check if it IS the scenario we expected to see
 			if (ch.Equals(SCCharacterList.GetCharacter(GetCurrentScenarioId(), _scenario[index].param1))) {
 				index++;

@@ -39,7 +39,7 @@ public class ScenarioSelectButton : MonoBehaviour, IClickable
 		yield return null;
 
 		MenuMapController.instance.RegisterButton(this);
-		lockObject.SetActive(MenuMapController.instance.isZoomed);
+		lockObject.SetActive(isLocked && MenuMapController.instance.isZoomed);
 		// Without an id the button stays unlocked and is never the target.
 		if (!string.IsNullOrEmpty(id))
 		{
@@ -52,11 +52,11 @@ public class ScenarioSelectButton : MonoBehaviour, IClickable
 	{
 		if (!_colliderCache.enabled && MenuMapController.instance.isZoomed)
 		{
-			_colliderCache.enabled = false;
+			_colliderCache.enabled = true;
 		}
 		else if (_colliderCache.enabled && !MenuMapController.instance.isZoomed)
 		{
-			_colliderCache.enabled = true;
+			_colliderCache.enabled = false;
 		}
 
 		if (lockObject.activeSelf && !MenuMapController.instance.isZoomed)

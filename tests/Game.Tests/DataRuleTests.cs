@@ -111,6 +111,17 @@ namespace Game.Tests
                 Assert.Equal(1f / steps, ScenarioController.GetProgress(), 5);
                 ScenarioController.Load("sc_02_DS");                    // progress is kept per case
                 Assert.Equal(0f, ScenarioController.GetProgress());
+
+                // CRLF endings and a blank line; a last step that moves on by itself saves the end.
+                var crlf = Path.Combine(Resources.Root, "Scenario", "crlf_case.txt");
+                File.WriteAllText(crlf, "add_item\tteddy_button\t1\t0\r\n\r\nadd_item\tblanket_thread\t1\t10\r\n");
+                try
+                {
+                    ScenarioController.Load("crlf_case");
+                    ScenarioController.Step();
+                    Assert.Equal(2, PlayerPrefs.GetInt("scenario.crlf_case.progress"));
+                }
+                finally { File.Delete(crlf); }
             });
         }
 
@@ -174,6 +185,7 @@ namespace Game.Tests
                 ScenarioItemsManager.Add("sc_03_LO", new SCItem("torn_photo", "Torn photo", "item_torn_photo", false, 2, 10));
                 SCCharacterList.Add("sc_03_LO", new SCCharacter("kra", "Kra", "sc03_kra", true, true, 3, false, "kra"));
                 SCCharacterList.Add("sc_01_TM", new SCCharacter("burek", "Burek", "sc01_burek", false, false, 0, true, "burek"));
+                SCCharacterList.AddOrSetCost("sc_01_TM", SCCharacterList.GetCharacter("sc_01_TM", "burek").SetCost(4));
                 Achievements.TryAdvance(Achievement.Type.FoundItems, 30);
                 Achievements.TryClaim(Achievement.Type.FoundItems);
                 Achievements.TryAdvance(Achievement.Type.EarnedStars, 60);
@@ -188,7 +200,8 @@ namespace Game.Tests
                 Assert.Equal((2, 10), (items[1].cost, items[1].investigateTime));
                 var kra = SCCharacterList.GetCharacter("sc_03_LO", "kra");
                 Assert.Equal(("Kra", true, true, 3), (kra.name, kra.isCulprit, kra.interrogated, kra.cost));
-                Assert.True(SCCharacterList.GetCharacter("sc_01_TM", "burek").wronglyAccused);
+                var burek = SCCharacterList.GetCharacter("sc_01_TM", "burek");
+                Assert.Equal((true, 4), (burek.wronglyAccused, burek.cost));
 
                 var found = Achievements.GetCurrentAchievement(Achievement.Type.FoundItems);
                 Assert.Equal((2, 5), (found.tier, found.currentValue));      // tier 1 stays claimed
