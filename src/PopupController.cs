@@ -12,6 +12,8 @@ public class PopupController : MonoBehaviour
     /// Set in Awake, so it stays null until PopupScene has loaded and its Awake has run.
     /// </summary>
     private static PopupController _instance;
+    /// <summary>The PopupScene load under way, handed to every caller until it is done.</summary>
+    private static AsyncOperation loading;
 
     public static PopupController instance { get { return _instance; } }
 
@@ -77,8 +79,6 @@ public class PopupController : MonoBehaviour
         }
         return asyncOperation;
     }
-
-    private static AsyncOperation loading;
 
     private static bool CheckSceneLoaded()
     {

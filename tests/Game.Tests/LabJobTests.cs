@@ -34,6 +34,13 @@ namespace Game.Tests
         /// <summary>A prefs file both halves of a restart test share.</summary>
         static string Saved { get { return Path.Combine(Path.GetTempPath(), "LabJobTests." + Environment.ProcessId + ".prefs"); } }
 
+        /// <summary>Clicks the first item of the room's view that is listed to be found.</summary>
+        static void FindOne(string view)
+        {
+            Play.Do("call " + view + "/Background/Items/" + Play.Find<Transform>(view + "/Background/Items").Cast<Transform>()
+                .First(t => t.gameObject.activeSelf && t.GetComponent<Image>().raycastTarget).name + " ClickHandler");
+        }
+
         static bool On(string path) { try { Play.Find<Transform>(path); return true; } catch (ArgumentException) { return false; } }
         static string Text(string path) { return Play.Find<Text>(path).text; }
 
@@ -84,8 +91,7 @@ namespace Game.Tests
                 Assert.True(On(R + "/Background/Error"));
                 int n = ETopLocation.House.GetObjectsToFind(), basePoints = Play.Find<HOItemView>(R + "/Background/Items/Lamp").basePoints;
                 for (int i = 0; i < n; i++)
-                    Play.Do("call " + R + "/Background/Items/" + Play.Find<Transform>(R + "/Background/Items").Cast<Transform>()
-                        .First(t => t.gameObject.activeSelf && t.GetComponent<Image>().raycastTarget).name + " ClickHandler");
+                    FindOne(R);
                 // One find a frame keeps the combo rising (x2, x3, ...) and under a second there is no time penalty.
                 int points = Enumerable.Range(2, n).Sum(k => k * basePoints), coins = HOCoinsMapper.map(points);
                 Assert.Equal(new[] { "0:00", points.ToString(), coins.ToString() },
@@ -159,8 +165,7 @@ namespace Game.Tests
                 Play.Wait(11);
                 const string R = "pokoj_krzysia/HOGameView";
                 while (HOGame.running)
-                    Play.Do("call " + R + "/Background/Items/" + Play.Find<Transform>(R + "/Background/Items").Cast<Transform>()
-                        .First(t => t.gameObject.activeSelf && t.GetComponent<Image>().raycastTarget).name + " ClickHandler");
+                    FindOne(R);
                 Play.Do("call " + R + "/Results OnClick", "call " + R + "/Results OnClick", "call " + R + "/Results OnClick", "wait 3");
                 Assert.True(On("LabUI/LabMenu") && On(P + "AnalysisReady"));
             });
