@@ -4,9 +4,9 @@ using UnityEngine;
 public static class ExpMapper
 {
     /// <summary>
-    /// Despite the name, the key is the level and the value is the total exp needed to reach it.
+    /// The key is the level and the value is the total exp needed to reach it.
     /// </summary>
-    private static readonly Dictionary<int, int> expToLevelMap = new Dictionary<int, int>()
+    private static readonly Dictionary<int, int> levelToExpMap = new Dictionary<int, int>()
     {
         { 0, 0 },
         { 1, 200000 },
@@ -66,16 +66,16 @@ public static class ExpMapper
     /// </summary>
     public static float map(int exp)
     {
-        for (var i = 1; i <= expToLevelMap.Count; i++)
+        for (var i = 1; i <= levelToExpMap.Count; i++)
         {
-            if (i < expToLevelMap.Count && exp < expToLevelMap[i])
+            if (i < levelToExpMap.Count && exp < levelToExpMap[i])
             {
-                var prevExp = expToLevelMap[i - 1];
-                return (i - 1) + (float)(exp - prevExp) / (expToLevelMap[i] - prevExp);
+                var prevExp = levelToExpMap[i - 1];
+                return (i - 1) + (float)(exp - prevExp) / (levelToExpMap[i] - prevExp);
             }
         }
         // At or past the last threshold the result is the last level, 50.
-        return expToLevelMap.Count - 1;
+        return levelToExpMap.Count - 1;
     }
 
     /// <summary>
@@ -83,11 +83,11 @@ public static class ExpMapper
     /// </summary>
     public static int expToNextLevel(int exp)
     {
-        for (var i = 1; i < expToLevelMap.Count; i++)
+        for (var i = 1; i < levelToExpMap.Count; i++)
         {
-            if (exp < expToLevelMap[i])
+            if (exp < levelToExpMap[i])
             {
-                return expToLevelMap[i] - exp;
+                return levelToExpMap[i] - exp;
             }
         }
         return 0;
