@@ -10,8 +10,7 @@ public static class LoadingHelper
     /// </summary>
     public static IEnumerator Load(string scene, Action callback = null)
     {
-        Scene sc = SceneManager.GetSceneByName(scene);
-        if (sc.isLoaded)
+        if (SceneManager.GetSceneByName(scene).isLoaded)
             yield break;
 
         //first, load loading view scene
