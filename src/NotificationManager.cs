@@ -39,13 +39,12 @@ public sealed class NotificationManager : NotificationsBase<NotificationManager>
         {
             if (timeLeft > 0)
             {
-                var content = LocalizedText.GetKey("app_name");
                 var notification = new Notification(
                     1,
                     "analyze",
                     DateTime.Now.AddSeconds(timeLeft),
                     0L,
-                    content,
+                    LocalizedText.GetKey("app_name"),
                     LocalizedText.GetKey("app_name"),
                     LocalizedText.GetKey("notif_content"),
                     true,
