@@ -11,7 +11,7 @@ public class TakeABreakPopup : MonoBehaviour {
     public static void Setup() {
         // Repeats every 1800 seconds, calling PopupController.ShowBreakPopup rather than this
         // instance's Show.
-        MIVEFEN.F260.Utils.Timer.Get().ScheduleRepeating("take_a_break", BREAKTIME_EVERY, new Action(PopupController.ShowBreakPopup));
+        MIVEFEN.F260.Utils.Timer.Get().ScheduleRepeating("take_a_break", BREAKTIME_EVERY, PopupController.ShowBreakPopup);
     }
 
     public void OpenSite() {
