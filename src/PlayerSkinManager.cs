@@ -82,13 +82,13 @@ public class PlayerSkinManager
     {
         // An empty string splits into one empty element, which TryParse rejects, so no owned skins
         // gives an empty set.
-        string[] r = PlayerPrefs.GetString(OWNED_SKINS_KEY, string.Empty).Split(';');
-        int l;
-        for (int i = 0; i < r.Length; ++i)
+        string[] ids = PlayerPrefs.GetString(OWNED_SKINS_KEY, string.Empty).Split(';');
+        int id;
+        for (int i = 0; i < ids.Length; ++i)
         {
-            if (int.TryParse(r[i], out l))
+            if (int.TryParse(ids[i], out id))
             {
-                ownedSkinIds.Add(l);
+                ownedSkinIds.Add(id);
             }
         }
 
