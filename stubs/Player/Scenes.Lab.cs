@@ -23,8 +23,7 @@ namespace GamePlayer
             var toast = new GameObject[4];
             bar.pages = Kit.Many(4, i =>
             {
-                int page = i;
-                var tab = Kit.Press(names[i], bar, () => bar.ShowLabPage(page)).gameObject.AddComponent<LabPageChange>();
+                var tab = Kit.Press(names[i], bar, () => bar.ShowLabPage(i)).gameObject.AddComponent<LabPageChange>();
                 tab.page = (ELabPage)i;
                 tab.pageName = Kit.LocalLabel("Label", tab, "tab_" + names[i].ToLowerInvariant());
                 var listener = tab.gameObject.AddComponent<SimpleToastListener>();
