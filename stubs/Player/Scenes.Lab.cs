@@ -243,14 +243,14 @@ namespace GamePlayer
             Kit.Press("Ok", panic, () => panic.OKClick());
             bg.dontPanicView = panic;
 
-            var effects = Kit.Obj("Effects", (Transform)null, false).transform;
+            var effects = Kit.Obj("Effects", null, false).transform;
             game.FoundFX = Kit.Obj("FoundFX", effects);
             game.HintFX = Kit.Obj("HintFX", effects);
             ETopLocation top;
             int toFind = (LocationList.location_to_top_location.TryGetValue(name, out top) ? top : ETopLocation.NoLocation).GetObjectsToFind();
             foreach (var starter in new[] { "DebugStarter", "DummyStarter" })
             {
-                var s = Kit.Make<DummyGameStarter>(starter, (Transform)null, false);
+                var s = Kit.Make<DummyGameStarter>(starter, null, false);
                 s.itemsToFind = toFind;
                 s.gameObject.tag = starter == "DebugStarter" ? "DEBUG" : "Untagged";
             }
