@@ -37,13 +37,13 @@ namespace GamePlayer
             var canvas = Kit.Make<Canvas>("MainCanvas");
             var boxes = Kit.Obj("PlayBoxes", canvas).transform;
             var rows = CaseRows();
-            var b = new Dictionary<ETopLocation, GameObject[]>();
+            var buildingMarks = new Dictionary<ETopLocation, GameObject[]>();
             var spots = new[] { ETopLocation.House, ETopLocation.School, ETopLocation.Park };
             for (int i = 0; i < spots.Length; i++)
             {
                 var building = MapPiece(spots[i].ToString(), map, 400 + 560 * i, 650, 300);
                 building.AddComponent<LocationZoomButton>().camSize = 200;
-                b[spots[i]] = new[] { Kit.Obj("Lock", building.transform, false), Kit.Obj("Target", building.transform, false) };
+                buildingMarks[spots[i]] = new[] { Kit.Obj("Lock", building.transform, false), Kit.Obj("Target", building.transform, false) };
                 var cases = rows.Where(r => r[2] == spots[i].ToString()).ToList();
                 for (int k = 0; k < cases.Count; k++)
                 {
@@ -125,12 +125,12 @@ namespace GamePlayer
             mmc.topBar = topBar;
             mmc.locationCanvas = locations;
             mmc.mainCanvasUI = canvas.gameObject;
-            mmc.houseLockObject = b[ETopLocation.House][0];
-            mmc.houseTargetObject = b[ETopLocation.House][1];
-            mmc.schoolLockObject = b[ETopLocation.School][0];
-            mmc.schoolTargetObject = b[ETopLocation.School][1];
-            mmc.parkLockObject = b[ETopLocation.Park][0];
-            mmc.parkTargetObject = b[ETopLocation.Park][1];
+            mmc.houseLockObject = buildingMarks[ETopLocation.House][0];
+            mmc.houseTargetObject = buildingMarks[ETopLocation.House][1];
+            mmc.schoolLockObject = buildingMarks[ETopLocation.School][0];
+            mmc.schoolTargetObject = buildingMarks[ETopLocation.School][1];
+            mmc.parkLockObject = buildingMarks[ETopLocation.Park][0];
+            mmc.parkTargetObject = buildingMarks[ETopLocation.Park][1];
             mmc.alreadyClearedButton = alreadyCleared.gameObject;
             mmc.labMenu = lab;
         }
