@@ -33,7 +33,7 @@ namespace GamePlayer
                     if (!session.Execute(line)) break;
                 }
                 else if (lines.IsCompleted) break;
-                else session.Run(1f / 30f);
+                else session.Run(Session.FrameTime);
             }
             Host.Broadcast("OnApplicationQuit", null);
             PlayerPrefs.Save();

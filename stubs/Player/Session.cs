@@ -15,7 +15,7 @@ namespace GamePlayer
 {
     public class Session
     {
-        const float FrameTime = 1f / 30f;
+        public const float FrameTime = 1f / 30f;
         readonly TextWriter output;
         readonly bool realTime;
 
