@@ -22,7 +22,7 @@ public class AnalyzeTimer : MonoBehaviour
     {
         if (Time.realtimeSinceStartup > nextUpdate)
         {
-            var timeLeft = (AnalyzeItemHelper.GetAnalyzeTimeLeft());
+            var timeLeft = AnalyzeItemHelper.GetAnalyzeTimeLeft();
 
             // Example: 3725 seconds gives 1 hour, 2 minutes, 5 seconds, shown as 01:02:05.
             int hours = Mathf.FloorToInt(timeLeft / 3600);
