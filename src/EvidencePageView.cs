@@ -104,14 +104,14 @@ public class EvidencePageView : MonoBehaviour, IBeginDragHandler, IEventSystemHa
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        Debug.Log((object)"Begin swipe");
+        Debug.Log("Begin swipe");
         beginDragPoint = eventData.position;
         eventData.Use();
     }
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        Debug.Log((object)"End swipe");
+        Debug.Log("End swipe");
         Vector2 vector = eventData.position - beginDragPoint;
         // Swipe angle in degrees, 0 to 180, folded so up and down match. Over 100 counts as
         // leftward and under 80 as rightward. Drags within 80 to 100 degrees, mostly vertical, do
