@@ -112,16 +112,16 @@ public class EvidencePageView : MonoBehaviour, IBeginDragHandler, IEventSystemHa
     public void OnEndDrag(PointerEventData eventData)
     {
         Debug.Log("End swipe");
-        Vector2 vector = eventData.position - beginDragPoint;
+        Vector2 swipe = eventData.position - beginDragPoint;
         // Swipe angle in degrees, 0 to 180, folded so up and down match. Over 100 counts as
         // leftward and under 80 as rightward. Drags within 80 to 100 degrees, mostly vertical, do
         // nothing.
-        float num = Math.Abs(Mathf.Atan2(vector.y, vector.x)) * 57.29578f;
-        if (num > 100f)
+        float angle = Math.Abs(Mathf.Atan2(swipe.y, swipe.x)) * 57.29578f;
+        if (angle > 100f)
         {
             NextItem();
         }
-        else if (num < 80f)
+        else if (angle < 80f)
         {
             PrevItem();
         }
