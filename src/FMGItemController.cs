@@ -20,7 +20,7 @@ public class FMGItemController : MonoBehaviour, IDragHandler {
     }
 
     public void OnDrop() {
-        var anchoredPosition = (Vector3)(transform as RectTransform).anchoredPosition;
+        var anchoredPosition = (transform as RectTransform).anchoredPosition;
         float w = FMGView.instance.canvas.rect.width;
         float h = FMGView.instance.canvas.rect.height;
         
