@@ -88,7 +88,7 @@ public struct FMGSetupData : IEquatable<FMGSetupData>
         }
         if (_endCallback != null)
         {
-            num = ((Delegate)_endCallback).GetHashCode();
+            num = _endCallback.GetHashCode();
         }
         return num;
     }
