@@ -76,21 +76,21 @@ public struct FMGSetupData : IEquatable<FMGSetupData>
 
     public override int GetHashCode()
     {
-        int num = 0;
+        int hash = 0;
         // A null field adds nothing to the hash.
         if (_bg != null)
         {
-            num ^= _bg.GetHashCode();
+            hash ^= _bg.GetHashCode();
         }
         if (_itemSet != null)
         {
-            num ^= _itemSet.GetHashCode();
+            hash ^= _itemSet.GetHashCode();
         }
         if (_endCallback != null)
         {
-            num = _endCallback.GetHashCode();
+            hash = _endCallback.GetHashCode();
         }
-        return num;
+        return hash;
     }
 
     public static bool operator ==(FMGSetupData data1, FMGSetupData data2)
