@@ -35,7 +35,7 @@ public static class HOGame {
 	private static HashSet<HOItemView> allViews = new HashSet<HOItemView>();
 	private static float currentComboLevel = 0f;
 	private static int _hintAmount;
-	private static string[] rItIds;
+	private static string[] requiredItemIds;
 	private static int totalPoints;
 	
 	private static int itemsToFind;
@@ -81,7 +81,7 @@ public static class HOGame {
 		foundItems.Clear();
 		allViews.Clear();
 		float duration = Time.time - gameStartTime;
-		var result = new HOResult(totalPoints, TimePenalty(duration), duration, rItIds);
+		var result = new HOResult(totalPoints, TimePenalty(duration), duration, requiredItemIds);
 		ScenarioController.GameFinished(_location_id);
 		// With a results view the continuation waits for its OnClick; without one it goes straight
 		// on.
@@ -239,7 +239,7 @@ public static class HOGame {
 		requiredItems = requiredItemList;
 		// Snapshot of the required ids for the results screen, taken before StartGame consumes
 		// requiredItems.
-		rItIds = requiredItemList.ToArray();
+		requiredItemIds = requiredItemList.ToArray();
 		if (HOHintButton.instance != null) {
 			HOHintButton.instance.UpdateHints(hintAmount, hintAmount > 0 && _hintAmount == 0);
 		}
