@@ -251,12 +251,12 @@ public static class HOGame {
 		for(int i=0; i<itemSlots.Length; i++) {
 			if (requiredItems.Count > 0) {
 				// Required items are placed into slots first, in list order.
-				var x = remainingItems.Where(it => it.id.Equals(requiredItems[0])).FirstOrDefault();
+				var requiredItem = remainingItems.Where(it => it.id.Equals(requiredItems[0])).FirstOrDefault();
 				// No match yields default(HOItem), and the slot falls back to a random item.
-				if (x.Equals (default(HOItem))) {
+				if (requiredItem.Equals (default(HOItem))) {
 					itemSlots [i] = remainingItems.TakeRandom ();
 				} else {
-					itemSlots [i] = x;
+					itemSlots [i] = requiredItem;
 					requiredItems.RemoveAt (0);
 					remainingItems.Remove (itemSlots [i]);
 				}
