@@ -219,7 +219,7 @@ public static class HOGame {
 
 	private static void DropComboLevel() {
 		// 1/30 per 0.1 s tick, i.e. one level per 3 seconds.
-		const float STEP = 1f / (3f * 10f);
+		const float STEP = 1f / (comboRequiredTime * 10f);
 		if (currentComboLevel > 0) {
 			currentComboLevel -= STEP;
 			if (HOGameView.instance != null) {
