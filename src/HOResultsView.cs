@@ -102,11 +102,11 @@ public class HOResultsView : MonoBehaviour, IHardwareBackable {
 
 		page2.SetActive(false);
 		page1.SetActive(true);
-		const int sss = 60;
+		const int secondsPerMinute = 60;
 		// Minutes and seconds of the rounded time, so e.g. 59.6 s gives 1:00.
-		int s = Mathf.RoundToInt(result.time) / sss;
-		int m = Mathf.RoundToInt(result.time) - s * sss;
-		timeText.text = string.Format("{0:#0}:{1:00}", s, m);
+		int minutes = Mathf.RoundToInt(result.time) / secondsPerMinute;
+		int seconds = Mathf.RoundToInt(result.time) - minutes * secondsPerMinute;
+		timeText.text = string.Format("{0:#0}:{1:00}", minutes, seconds);
 		// Penalty can exceed the score, so the result is clamped to 0.
 		int points = Mathf.Max(0, result.score - result.penalty);
 		endPoints = points;
