@@ -12,8 +12,7 @@ public class HOItemView : MonoBehaviour {
 	private void Awake() {
 		// Registers in Awake so the item is known before StartGame fills the slots; a duplicate id
 		// and object throws.
-		var it = new HOItem(objectId, gameObject, basePoints);
-		HOGame.RegisterItem(it, this);
+		HOGame.RegisterItem(new HOItem(objectId, gameObject, basePoints), this);
 		imgCache = GetComponent<Image>();
 	}
 	

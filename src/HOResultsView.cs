@@ -111,8 +111,7 @@ public class HOResultsView : MonoBehaviour, IHardwareBackable {
 		int points = Mathf.Max(0, result.score - result.penalty);
 		endPoints = points;
 		itemsText.text = points.ToString();
-		int c = HOCoinsMapper.map(points);
-		coinsText.text = c.ToString ();
+		coinsText.text = HOCoinsMapper.map(points).ToString ();
 		gameObject.SetActive (true);
 		StartCoroutine(AnimatePoints());
 	}
