@@ -89,7 +89,7 @@ public class ItemsView : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, 
                 dictionary[scenarioItems[i]].Setup(scenarioItems[i]);
                 continue;
             }
-            GameObject gameObject = UnityEngine.Object.Instantiate(itemPrefab) as GameObject;
+            GameObject gameObject = UnityEngine.Object.Instantiate(itemPrefab);
             // The instantiated cell is moved into this view's scene so it is unloaded with that
             // scene.
             SceneManager.MoveGameObjectToScene(gameObject, base.gameObject.scene);
@@ -156,7 +156,7 @@ public class ItemsView : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, 
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        Debug.Log((object)"End swipe");
+        Debug.Log("End swipe");
         Vector2 vector = eventData.position - beginDragPoint;
         // Same angle rule as EvidencePageView: over 100 degrees calls Next, under 80 calls Prev.
         float num = Mathf.Abs(Mathf.Atan2(vector.y, vector.x)) * 57.29578f;

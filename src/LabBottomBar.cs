@@ -13,12 +13,12 @@ public class LabBottomBar : MonoBehaviour, IHardwareBackable
 
     private void Awake()
     {
-        HardwareBackHandler.Register((IHardwareBackable)this);
+        HardwareBackHandler.Register(this);
     }
 
     private void OnDestroy()
     {
-        HardwareBackHandler.Deregister((IHardwareBackable)this);
+        HardwareBackHandler.Deregister(this);
     }
 
     public void HardwareBackAction()

@@ -85,17 +85,17 @@ public partial class LabMenu : MonoBehaviour, ITargetReceiver
 
     public void SetTarget(string scenarioId, SCAction action)
     {
-        Debug.Log((object)("gameObject.scene: " + gameObject.scene.name));
-        Debug.Log((object)("Received SetTarget(" + scenarioId + ", " + action + ")"));
+        Debug.Log("gameObject.scene: " + gameObject.scene.name);
+        Debug.Log("Received SetTarget(" + scenarioId + ", " + action + ")");
         switch (action.type)
         {
             case SCAction.Type.Investigate:
-                Debug.Log((object)("Received investigate action for " + action.param1));
+                Debug.Log("Received investigate action for " + action.param1);
                 ToastManager.Raise("investigate." + action.param1);
                 ShowPage(ELabPage.AnalyzeList);
                 break;
             case SCAction.Type.Interrogate:
-                Debug.Log((object)("Received interrogate action for " + action.param1));
+                Debug.Log("Received interrogate action for " + action.param1);
                 // param2 must be an integer cost, or int.Parse throws.
                 InterrogateLabPage.SetCharacter(SCCharacterList.GetCharacter(ScenarioController.GetCurrentScenarioId(), action.param1).SetCost(int.Parse(action.param2)));
                 ToastManager.Raise("interrogate." + action.param1);
@@ -112,7 +112,7 @@ public partial class LabMenu : MonoBehaviour, ITargetReceiver
                 ToastManager.Raise("hidden_objects." + action.param1);
                 break;
             default:
-                Debug.LogError((object)("Received wrong action in SetTarget: " + action));
+                Debug.LogError("Received wrong action in SetTarget: " + action);
                 break;
         }
     }
