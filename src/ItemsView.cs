@@ -89,14 +89,14 @@ public class ItemsView : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, 
                 dictionary[scenarioItems[i]].Setup(scenarioItems[i]);
                 continue;
             }
-            GameObject gameObject = UnityEngine.Object.Instantiate(itemPrefab);
+            GameObject cell = UnityEngine.Object.Instantiate(itemPrefab);
             // The instantiated cell is moved into this view's scene so it is unloaded with that
             // scene.
-            SceneManager.MoveGameObjectToScene(gameObject, base.gameObject.scene);
-            AnalyzeListItemView component = gameObject.GetComponent<AnalyzeListItemView>();
+            SceneManager.MoveGameObjectToScene(cell, gameObject.scene);
+            AnalyzeListItemView component = cell.GetComponent<AnalyzeListItemView>();
             component.Setup(scenarioItems[i]);
             dictionary[scenarioItems[i]] = component;
-            AddItem(gameObject.transform);
+            AddItem(cell.transform);
         }
         // Cache entries for items no longer in the scenario are dropped.
         itemsCache = dictionary;
@@ -157,15 +157,15 @@ public class ItemsView : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, 
     public void OnEndDrag(PointerEventData eventData)
     {
         Debug.Log("End swipe");
-        Vector2 vector = eventData.position - beginDragPoint;
+        Vector2 swipe = eventData.position - beginDragPoint;
         // Same angle rule as EvidencePageView: over 100 degrees calls Next, under 80 calls Prev.
-        float num = Mathf.Abs(Mathf.Atan2(vector.y, vector.x)) * 57.29578f;
-        Debug.Log(num);
-        if (num > 100f)
+        float angle = Mathf.Abs(Mathf.Atan2(swipe.y, swipe.x)) * 57.29578f;
+        Debug.Log(angle);
+        if (angle > 100f)
         {
             Next();
         }
-        else if (num < 80f)
+        else if (angle < 80f)
         {
             Prev();
         }
