@@ -77,9 +77,9 @@ public partial class LabMenu : MonoBehaviour, ITargetReceiver
                 break;
         }
         // Updates the highlight on every bottom bar in every loaded scene.
-        foreach (LabBottomBar item in FindObjectsOfType(typeof(LabBottomBar)))
+        foreach (LabBottomBar bottomBar in FindObjectsOfType(typeof(LabBottomBar)))
         {
-            item.UpdatePage(page);
+            bottomBar.UpdatePage(page);
         }
     }
 
