@@ -162,10 +162,8 @@ public class MenuMapController : MonoBehaviour, IHardwareBackable
     public void ZoomIn(Vector3 point, float size)
     {  
         _isZoomed = true;
-        int i;
-        Vector3 currentPosition = transform.position;
         // Keeps the camera depth; only x and y move.
-        point.z = currentPosition.z;
+        point.z = transform.position.z;
         // A running zoom is stopped first so two coroutines never drive the camera at once.
         if (movementEnumerator != null)
         {
@@ -188,7 +186,7 @@ public class MenuMapController : MonoBehaviour, IHardwareBackable
                 break;
         }
 
-        for (i = 0; i < hideOnZoom.Length; i++)
+        for (int i = 0; i < hideOnZoom.Length; i++)
         {
             hideOnZoom[i].SetActive(false);
         }
