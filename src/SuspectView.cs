@@ -21,7 +21,7 @@ public class SuspectView : MonoBehaviour {
     private SCCharacter character;
     private InterrogateLabPage icParent;
 
-    private void Setup(SCCharacter character, bool withCulrpit = false) {
+    private void Setup(SCCharacter character, bool withCulprit = false) {
 
         // Fresh record is fetched by id so button state reflects the current scenario's copy, not
         // the one passed in.
@@ -44,14 +44,14 @@ public class SuspectView : MonoBehaviour {
             suspectCost.text = InterrogateLabPage.indicateCost.ToString();
         }
         if (indicateCulpritButton != null) {
-            indicateCulpritButton.SetActive( withCulrpit );
+            indicateCulpritButton.SetActive( withCulprit );
         }
 
         // Interrogate and reinterrogate are mutually exclusive, and both stay hidden when the
         // suspect has no dialog id.
         interrogateButton.SetActive(!c.interrogated && !String.IsNullOrEmpty(c.interrogateDialogId));
         reinterrogateButton.SetActive(c.interrogated && !String.IsNullOrEmpty(c.interrogateDialogId));
-        // Overrides the withCulrpit flag set above; the indicate button shows whenever any culprit
+        // Overrides the withCulprit flag set above; the indicate button shows whenever any culprit
         // is set.
         indicateCulpritButton.SetActive(!String.IsNullOrEmpty(InterrogateLabPage.GetCulprit()));
         notCulpritButton.SetActive(c.wronglyAccused);
