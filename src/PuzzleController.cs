@@ -180,7 +180,7 @@ public sealed class PuzzleController : MonoBehaviour
             if (cb != null)
             {
                 cb();
-            };
+            }
         });
     }
 }
