@@ -50,8 +50,7 @@ public static class SCItemBuilder
 		Debug.LogWarning("Item not found for item id: " + itemId);
 		// Unknown ids still yield a usable item with empty name and dialog id, so a scenario typo
 		// only logs a warning.
-		var it = new SCItem(itemId, string.Empty, string.Empty, false, cost, time);
-		return it;
+		return new SCItem(itemId, string.Empty, string.Empty, false, cost, time);
 	}
 	
 	

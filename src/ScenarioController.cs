@@ -109,8 +109,7 @@ public static class ScenarioController
 	public static void AddCallbackToNextStep(Action callback)
 	{
 		if(callback != null) {
-			var _tmp = _scenario[index+1].SetCallback(callback);
-			_scenario[index+1] = _tmp;
+			_scenario[index+1] = _scenario[index+1].SetCallback(callback);
 		}
 	}
 
