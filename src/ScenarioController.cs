@@ -201,8 +201,8 @@ public static class ScenarioController
 			action.param1
 			);
 		if(dv is DialogViewWithItems && d is IItemContainer) {
-			var dvi = (dv as DialogViewWithItems);
-			dvi.SetItems((((d as IItemContainer)).GetItems()).Select(scit => {
+			var dvi = dv as DialogViewWithItems;
+			dvi.SetItems((d as IItemContainer).GetItems().Select(scit => {
 				return SCItemBuilder.GetImageFor(scit);
 			}).ToList());
 		}
