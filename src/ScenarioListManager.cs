@@ -53,13 +53,13 @@ public static class ScenarioListManager {
 
 	public static void Reload()
 	{
-		ScenarioListManager.scenarioList = new Dictionary<string, List<string> >();
+		scenarioList = new Dictionary<string, List<string> >();
 		scenarioToBuildingMap = new Dictionary<string, ETopLocation>();
 		scenarioOrder = new List<string>();
 		var list = new Dictionary<string, string>();
 
-		var scenarioList = Resources.Load<TextAsset>("Scenario/scenario_list_" + Settings.language);
-		var lines = scenarioList.text.Split('\n');
+		var listFile = Resources.Load<TextAsset>("Scenario/scenario_list_" + Settings.language);
+		var lines = listFile.text.Split('\n');
 
 		for (int i = 0; i < lines.Length; i++) {
 			string line = comment_regex.Replace(lines[i], string.Empty).Replace("\r", string.Empty);
