@@ -116,7 +116,7 @@ public class EvidencePageView : MonoBehaviour, IBeginDragHandler, IEventSystemHa
         // Swipe angle in degrees, 0 to 180, folded so up and down match. Over 100 counts as
         // leftward and under 80 as rightward. Drags within 80 to 100 degrees, mostly vertical, do
         // nothing.
-        float angle = Math.Abs(Mathf.Atan2(swipe.y, swipe.x)) * 57.29578f;
+        float angle = Math.Abs(Mathf.Atan2(swipe.y, swipe.x)) * Mathf.Rad2Deg;
         if (angle > 100f)
         {
             NextItem();

@@ -159,7 +159,7 @@ public class ItemsView : MonoBehaviour, IBeginDragHandler, IEventSystemHandler, 
         Debug.Log("End swipe");
         Vector2 swipe = eventData.position - beginDragPoint;
         // Same angle rule as EvidencePageView: over 100 degrees calls Next, under 80 calls Prev.
-        float angle = Mathf.Abs(Mathf.Atan2(swipe.y, swipe.x)) * 57.29578f;
+        float angle = Mathf.Abs(Mathf.Atan2(swipe.y, swipe.x)) * Mathf.Rad2Deg;
         Debug.Log(angle);
         if (angle > 100f)
         {
